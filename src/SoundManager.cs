@@ -104,7 +104,7 @@ public class SoundManager : MonoBehaviour {
 	void dd(string msg) {
 	}
 	
-	public void playSound(string soundname,Vector3 pos,float newpitch,float newvolume,bool loop,Transform theParent) {
+	public void playSound(string soundname,Vector3 pos,float newpitch=1f,float newvolume=1f,bool loop=false,Transform theParent=null) {
 		
 		//string soundname,
 		//	Vector3 pos, // world space pos where sound is played - pass "Vector3.zero", if 2d sound.
