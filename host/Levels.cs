@@ -26,6 +26,8 @@ public static partial class Levels
 		Engine.Levels["loader"] = Loader;
 		Engine.Levels["menu"] = Menu;
 		Engine.Levels["testmenu"] = Menu;
+		Engine.Levels["main"] = MainLevel;
+		Engine.PrefabBuilders["Player"] = Player;
 	}
 
 	static void Loader()
