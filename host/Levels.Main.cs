@@ -86,8 +86,7 @@ public static partial class Levels
 		{
 			foreach (var group in new[] { "clothing", "weapons", "foodmeds", "extra" })
 			{
-				var items = Array.FindAll(aa.invItems, i => group == "clothing" ? !i.StartsWith("hand") && !i.StartsWith("foodmeds") : group == "weapons" ? i.StartsWith("hand") : group == "foodmeds" && i.StartsWith("foodmeds"));
-				if (items.Length == 0) items = new[] { group + "0" };
+				var items = Array.FindAll(aa.invItems, i => group == "clothing" ? !i.StartsWith("hand") && !i.StartsWith("foodmeds") : group == "weapons" ? i.StartsWith("hand-gun") : group == "foodmeds" ? i.StartsWith("foodmeds") : i.StartsWith("hand") && !i.StartsWith("hand-gun"));
 				var gos = Array.ConvertAll(items, i => Hud(GameObject.Find("hudShop"), i, 0, 0));
 				typeof(ShopMan).GetField(group).SetValue(s, gos);
 			}

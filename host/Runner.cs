@@ -97,6 +97,9 @@ public class Runner
 	public static GameObject Find(string name)
 	{
 		var objs = Engine.Objects.Where(o => o != null).ToList();
+		if (name.EndsWith("*")) // NAME* : the active one starting so nearest the main camera (items named "group:XXXX")
+			return objs.Where(o => o.activeInHierarchy && o.name.StartsWith(name.TrimEnd('*')))
+				.OrderBy(o => Camera.main == null ? 0 : (o.transform.position - Camera.main.transform.position).sqrMagnitude).FirstOrDefault();
 		return objs.FirstOrDefault(o => o.name == name && o.activeInHierarchy)
 			?? objs.FirstOrDefault(o => o.name == name)
 			?? objs.FirstOrDefault(o => o.activeInHierarchy && o.GetComponents<Component>().Any(c => c.GetType().Name == name))

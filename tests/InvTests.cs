@@ -1,0 +1,97 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class InvTests
+{
+	const string Solo = "wait 4\ncall menu tapUIbutton btnSolo\nwait 3\n";
+
+	static string[] Slots() { return (string[])GameRun.Member("InvManager", "InvManager", "slots"); }
+
+	// A world item of that group brought within reach in front of the player (as if walked to).
+	static GameObject Near(string group)
+	{
+		var p = GameObject.Find("playerID1").transform;
+		var item = Runner.Find(group + ":*");
+		item.transform.position = p.position + p.forward * 3 + Vector3.up;
+		return item;
+	}
+
+	// J29: the master's items lie in the world; two are picked up by tap, a top is worn and a gun held,
+	// FireGun fires from the gun's firepoint; leaving for the menu and coming back keeps them.
+	[Fact]
+	public void PickUpWearHoldFireAndKeepItems()
+	{
+		var game = new GameRun().Run(Solo);
+		Assert.Equal(29, Object.FindObjectsOfType<ItemProps>().Count(i => i.gameObject.activeSelf));
+		var top = Near("tops-jacket");
+		game.Run("tap tops-jacket:*");
+		var gun = Near("hand-gun");
+		game.Run("tap hand-gun:*");
+		Assert.False(top.activeSelf || gun.activeSelf);
+		game.Run("tap InventoryBtn\ntap btnSlot1\ntap btnUse\ntap btnSlot2\ntap btnUse\ntap closeInventoryBtn\ntap FireGun");
+		Assert.True(GameObject.Find("playerID1").transform.Find("playerModel/tops-jacket").GetComponent<Renderer>().enabled);
+		var held = InvManager.instance.currentHandItem;
+		Assert.Equal(gun.name, held.name);
+		Assert.Equal(held.GetComponent<ItemProps>().firepoint.position, DamageMan.instance.PSgunshotSmoke.transform.position);
+		Assert.Equal(99, aa.instance.ppammo);
+		game.Run("tap MenuBtn\ntap mainMenuBtn\nwait 2\n" + Solo);
+		Assert.Equal("main", Application.loadedLevelName);
+		Assert.Equal(gun.name, InvManager.instance.currentHandItem.name);
+		Assert.Equal(top.name, Slots()[18]);
+		Assert.Equal("hand-gun", GameManager.instance.holdItemGroup);
+		game.Clean();
+	}
+
+	// J30: the shop's categories and pages show each item's cost; an item costing more than the coins
+	// is refused, one within them goes into the backpack and is paid; a full backpack takes nothing.
+	[Fact]
+	public void ShopSellsIntoTheBackpack()
+	{
+		var game = new GameRun().Run(Solo + "tap ShopBtn\ntap getBtn");
+		Assert.True(game.Logged("[text] itemCost: Costs 300 Z Coins"));
+		Assert.True(game.Logged("[text] alertMessage: Buy more Z Coins"));
+		game.Run("tap shopFoodMedsBtn\ntap nextBtn\ntap getBtn");
+		Assert.True(game.Logged("[text] itemDescription: Bottle of water"));
+		Assert.StartsWith("foodmeds-water:", Slots()[0]);
+		Assert.Equal(80, aa.instance.ppzcoins);
+		for (int i = 1; i < 16; i++) Slots()[i] = "foodmeds-water:x" + i;
+		game.Run("tap getBtn");
+		Assert.True(game.Logged("[text] alertMessage: Your backpack is full!"));
+		Assert.Equal(80, aa.instance.ppzcoins);
+		game.Clean();
+	}
+
+	// Slot rules: a full backpack takes no item and takes nothing off; wearing swaps with what was worn;
+	// meds heal and are used up; a dropped item lies in front of the player to be taken again; on death
+	// every item falls into the world.
+	[Fact]
+	public void SlotRules()
+	{
+		var game = new GameRun();
+		for (int i = 0; i < 16; i++) aa.instance.ppinvs[i] = "foodmeds-beans:b" + i;
+		aa.instance.ppinvs[0] = "tops-shirt:s";
+		aa.instance.ppinvs[1] = "foodmeds-medkit:m";
+		aa.instance.ppinvTops = "tops-jacket:j";
+		game.Run(Solo);
+		var cap = Near("head-cap");
+		game.Run("tap head-cap:*\ntap InventoryBtn\ntap btnTops\ntap btnUse");
+		Assert.True(cap.activeSelf);
+		Assert.Equal("tops-jacket:j", Slots()[18]);
+		Assert.Contains(Object.FindObjectsOfType<AudioSource>(), a => a.clip.name == "backpackfull");
+		game.Run("tap btnSlot1\ntap btnUse");
+		Assert.Equal(new[] { "tops-jacket:j", "tops-shirt:s" }, new[] { Slots()[0], Slots()[18] });
+		PlayerManager.instance.health = 300;
+		game.Run("tap btnSlot2\ntap btnUse\ntap btnSlot3\ntap btnDrop\ntap closeInventoryBtn");
+		Assert.Equal(800, PlayerManager.instance.health);
+		Assert.Equal("", Slots()[1] + Slots()[2]);
+		var dropped = GameObject.Find("foodmeds-beans:b2");
+		Assert.True(Vector3.Distance(dropped.transform.position, GameObject.Find("playerID1").transform.position) < 2);
+		game.Run("tap foodmeds-beans:b2");
+		Assert.Equal("foodmeds-beans:b2", Slots()[1]);
+		InvManager.instance.dropAll();
+		Assert.All(Slots(), s => Assert.Equal("", s));
+		Assert.Equal(29 + 16, Object.FindObjectsOfType<ItemProps>().Count(i => i.gameObject.activeSelf));
+		game.Clean();
+	}
+}
