@@ -362,28 +362,25 @@ public class InvManager : Photon.MonoBehaviour {
 
 	[RPC]
 	void rpc_bodyItems(int playerID, string bodyItems) {
-		GameObject remote = GameObject.Find("playerID" + playerID);
-		if (remote == null) {
-			return;
-		}
 		string[] worn = new string[22];
 		bodyItems.Split(',').CopyTo(worn, 16);
-		List<GameObject> clothes = new List<GameObject>();
-		Transform bone = null;
-		foreach (Transform c in remote.GetComponentsInChildren<Transform>()) {
-			clothes.Add(c.gameObject);
-			if (c.name == "weapon") {
-				bone = c;
+		foreach (NetworkPlayerMove remote in FindObjectsOfType(typeof(NetworkPlayerMove))) {
+			if (remote.photonView.ownerId != playerID) {
+				continue;
 			}
-		}
-		dress(clothes, worn);
-		foreach (Transform c in bone) {
-			if (c.GetComponent<ItemProps>()) {
-				Destroy(c.gameObject);
+			List<GameObject> clothes = new List<GameObject>();
+			foreach (Transform c in remote.GetComponentsInChildren<Transform>()) {
+				clothes.Add(c.gameObject);
 			}
-		}
-		if (worn[HAND] != string.Empty) {
-			holdItem(getPrefab(worn[HAND]), worn[HAND], bone);
+			dress(clothes, worn);
+			foreach (Transform c in remote.weaponBone.transform) {
+				if (c.GetComponent<ItemProps>()) {
+					Destroy(c.gameObject);
+				}
+			}
+			if (worn[HAND] != string.Empty) {
+				holdItem(getPrefab(worn[HAND]), worn[HAND], remote.weaponBone.transform);
+			}
 		}
 	}
 }
