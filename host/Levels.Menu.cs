@@ -15,12 +15,17 @@ public static partial class Levels
 		foreach (var name in menuInputs) Obj(name, typeof(Text), typeof(InputField));
 		foreach (var name in new[] { "hintText", "txtDialog", "txtEarnedZcoins" }) Obj(name, typeof(Text));
 		Obj("btnMenuMulti", typeof(Button)).With<Button>(b => b.interactable = false);
+		var multi = Obj("panelMulti");
+		foreach (var name in new[] { "panelActiveGames", "panelCreateGame", "panelJoinRandom" }) Child(multi, name);
+		var shop = Obj("panelShop");
+		foreach (var name in new[] { "panelShopItems", "panelShopCoupon" }) Child(shop, name);
 		Obj("drawDistance", typeof(Slider)).With<Slider>(s => { s.minValue = 100; s.maxValue = 2000; });
-		RadioGroup("panelSettingsQuality", "btnQuality1", "btnQuality2", "btnQuality3");
-		RadioGroup("panelSettingsSens", "btnSens1", "btnSens2", "btnSens3");
-		RadioGroup("panelSettingsNoclip", "btnNoclipOff", "btnNoclipOn");
-		RadioGroup("panelServer", "btnServerASIA", "btnServerUSA", "btnServerEUROPE");
-		RadioGroup("panelPublicPrivate", "btnPublic", "btnPrivate");
+		Action<string> tap = b => menu.instance.tapUIbutton(b);
+		RadioGroup("panelSettingsQuality", tap, "btnQuality1", "btnQuality2", "btnQuality3");
+		RadioGroup("panelSettingsSens", tap, "btnSens1", "btnSens2", "btnSens3");
+		RadioGroup("panelSettingsNoclip", tap, "btnNoclipOff", "btnNoclipOn");
+		RadioGroup("panelServer", b => menu.instance.clickServer(), "btnServerASIA", "btnServerUSA", "btnServerEUROPE");
+		RadioGroup("panelPublicPrivate", b => menu.instance.clickPublicPrivate(), "btnPublic", "btnPrivate");
 		MenuPlayer();
 		var gameBtn = ListButton("btnActiveGame", "txtGameName", "txtPlayerCount", "imgLock", "imgpvp");
 		var topBtn = ListButton("btnTop50", "txtPlayerName", "txtPlayerScore");
@@ -41,12 +46,12 @@ public static partial class Levels
 		Obj("stopper", typeof(BoxCollider)).At(-2, 0, 8).With<BoxCollider>(b => b.isTrigger = true);
 	}
 
-	// A radio group panel with its child buttons.
-	static GameObject RadioGroup(string panel, params string[] buttons)
+	// A radio group panel with its child buttons; a click selects the button, then calls the menu.
+	static void RadioGroup(string panel, Action<string> then, params string[] buttons)
 	{
 		var go = Obj(panel, typeof(RadioButtons));
-		foreach (var b in buttons) Child(go, b, typeof(Button));
-		return go;
+		foreach (var b in buttons)
+			Child(go, b, typeof(Button)).GetComponent<Button>().onClick.AddListener(() => { go.GetComponent<RadioButtons>().ForceToValue(b); then(b); });
 	}
 
 	// A list button prefab with its texts and icons.

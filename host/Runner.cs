@@ -139,6 +139,8 @@ public class Runner
 	{
 		var field = go.GetComponent<InputField>();
 		if (field != null) { field.text = text; return; }
+		var slider = go.GetComponent<Slider>();
+		if (slider != null) { slider.value = F(text); return; }
 		go.GetComponent<Text>().text = text;
 	}
 

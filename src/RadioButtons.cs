@@ -1,6 +1,7 @@
 /*
  * A group of buttons of which one is selected: currentValue is the name of the selected child
- * button (defaultValue until one is chosen); a click on a child selects it.
+ * button (defaultValue until one is chosen). Each child button's click calls ForceToValue with its
+ * own name, before the menu method it is wired to, so that method reads the new value.
  */
 using UnityEngine;
 using UnityEngine.UI;
@@ -11,13 +12,6 @@ public class RadioButtons : MonoBehaviour {
 
 	public string currentValue {
 		get { return selectedValue==string.Empty ? defaultValue : selectedValue; }
-	}
-
-	void Start () {
-		foreach(Button btn in GetComponentsInChildren<Button>(true)){
-			string btnName=btn.name;
-			btn.onClick.AddListener(() => ForceToValue(btnName));
-		}
 	}
 
 	public void ForceToValue(string buttonName){

@@ -182,8 +182,7 @@ public class aa : MonoBehaviour {
 	}
 
 	private IEnumerator<object> sendkills(){
-		string pname=ppplayerName.Trim()==string.Empty ? "Player" : ppplayerName.Trim();
-		WWW www=new WWW("http://www.islandapi.example/setuserdata.php?name=" + Uri.EscapeDataString(pname) + "&zkills=" + ppzkills + "&pkills=" + pppkills);
+		WWW www=new WWW("http://www.islandapi.example/setuserdata.php?name=" + Uri.EscapeDataString(ppplayerName.Trim()) + "&zkills=" + ppzkills + "&pkills=" + pppkills);
 		yield return www;
 		if(www.error!=null){
 			print("aa.savekills failed: " + www.error);

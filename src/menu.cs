@@ -197,6 +197,7 @@ public class menu : Photon.MonoBehaviour {
 		dd(">>menu.bootcomplete");
 		StopAllCoroutines();
 		aa.instance.savekills();
+		PHPgetNews();
 		LeanTween.alpha(blackScreen, 0f,2);
 		aa.instance.ppsessions=aa.instance.ppsessions+1;
 		if(aa.instance.ppprizecounter==0){
