@@ -134,6 +134,7 @@ public class AdManager : MonoBehaviour { //singleton object
 	public void Start()
 	{
 		dd(">>> AdManager.Start()" );
+		setupAds();
 	}
 	/// <summary>
 	/// Handlers are added with +=, so calling this twice subscribes every handler twice, and each

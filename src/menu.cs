@@ -823,6 +823,7 @@ public class menu : Photon.MonoBehaviour {
 		dd("menu.restorePurchases()");
 		if(!showingRestore){
 			showingRestore=true;
+			InappManager.instance.restorePurchases();
 		}
 	}
 	

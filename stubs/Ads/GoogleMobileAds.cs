@@ -2,7 +2,6 @@
 // It is a stand-in because the real SDK and an ad server can't be had here. Called members only.
 // Ads "load" a little later in the frame loop and what would be shown is logged ("[ads] ...").
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 
 namespace GoogleMobileAds.Api
@@ -47,30 +46,16 @@ namespace GoogleMobileAds.Api
 	{
 		public const string TestDeviceSimulator = "SIMULATOR";
 
-		// What the request asked for; the stand-in serves the same blank ad to every request.
-		readonly Builder settings;
-
-		AdRequest(Builder b)
-		{
-			settings = b;
-		}
-
+		// The stand-in serves the same blank ad to every request, whatever it asks for.
 		public class Builder
 		{
-			internal readonly List<string> testDevices = new List<string>();
-			internal readonly List<string> keywords = new List<string>();
-			internal Gender? gender;
-			internal DateTime? birthday;
-			internal bool? childDirected;
-			internal readonly Dictionary<string, string> extras = new Dictionary<string, string>();
-
-			public Builder AddTestDevice(string deviceId) { testDevices.Add(deviceId); return this; }
-			public Builder AddKeyword(string keyword) { keywords.Add(keyword); return this; }
-			public Builder SetGender(Gender g) { gender = g; return this; }
-			public Builder SetBirthday(DateTime date) { birthday = date; return this; }
-			public Builder TagForChildDirectedTreatment(bool tag) { childDirected = tag; return this; }
-			public Builder AddExtra(string key, string value) { extras[key] = value; return this; }
-			public AdRequest Build() { return new AdRequest(this); }
+			public Builder AddTestDevice(string deviceId) { return this; }
+			public Builder AddKeyword(string keyword) { return this; }
+			public Builder SetGender(Gender g) { return this; }
+			public Builder SetBirthday(DateTime date) { return this; }
+			public Builder TagForChildDirectedTreatment(bool tag) { return this; }
+			public Builder AddExtra(string key, string value) { return this; }
+			public AdRequest Build() { return new AdRequest(); }
 		}
 	}
 
@@ -90,7 +75,6 @@ namespace GoogleMobileAds.Api
 		public event EventHandler<EventArgs> AdClosed;
 		public event EventHandler<EventArgs> AdLeftApplication;
 
-		readonly string adUnitId;
 		readonly AdSize size;
 		readonly AdPosition position;
 		bool loaded;
@@ -98,7 +82,6 @@ namespace GoogleMobileAds.Api
 
 		public BannerView(string adUnitId, AdSize adSize, AdPosition position)
 		{
-			this.adUnitId = adUnitId;
 			this.size = adSize;
 			this.position = position;
 		}
@@ -132,13 +115,11 @@ namespace GoogleMobileAds.Api
 		public event EventHandler<EventArgs> AdClosed;
 		public event EventHandler<EventArgs> AdLeftApplication;
 
-		readonly string adUnitId;
 		bool loaded;
 		bool destroyed;
 
 		public InterstitialAd(string adUnitId)
 		{
-			this.adUnitId = adUnitId;
 		}
 
 		public void LoadAd(AdRequest request)

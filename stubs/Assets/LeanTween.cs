@@ -9,17 +9,9 @@ using UnityEngine.UI;
 
 public enum LeanTweenType
 {
-	notUsed,
 	linear,
-	easeInQuad,
 	easeOutQuad,
-	easeInOutQuad,
-	easeInCubic,
-	easeOutCubic,
-	easeInOutCubic,
-	easeInSine,
-	easeOutSine,
-	easeInOutSine
+	easeInOutQuad
 }
 
 public class LTDescr
@@ -247,15 +239,8 @@ public static class LeanTween
 	static float Ease(LeanTweenType type, float t)
 	{
 		switch (type) {
-		case LeanTweenType.easeInQuad: return t * t;
 		case LeanTweenType.easeOutQuad: return t * (2f - t);
 		case LeanTweenType.easeInOutQuad: return t < 0.5f ? 2f * t * t : 1f - 2f * (1f - t) * (1f - t);
-		case LeanTweenType.easeInCubic: return t * t * t;
-		case LeanTweenType.easeOutCubic: { float u = 1f - t; return 1f - u * u * u; }
-		case LeanTweenType.easeInOutCubic: return t < 0.5f ? 4f * t * t * t : 1f - 4f * (1f - t) * (1f - t) * (1f - t);
-		case LeanTweenType.easeInSine: return 1f - (float)Math.Cos(t * Math.PI / 2);
-		case LeanTweenType.easeOutSine: return (float)Math.Sin(t * Math.PI / 2);
-		case LeanTweenType.easeInOutSine: return 0.5f - 0.5f * (float)Math.Cos(t * Math.PI);
 		default: return t;
 		}
 	}

@@ -117,26 +117,16 @@ namespace OnePF
 		const int NotSetUp = 3;
 
 		static bool initialized;
-		// sku -> (store name -> store sku)
-		static readonly Dictionary<string, Dictionary<string, string>> skuMap = new Dictionary<string, Dictionary<string, string>>();
 
 		// A new run in the same process (StandIn.Engine.Reset) starts with billing not set up.
 		static OpenIAB()
 		{
-			UnityEngine.Object.staticCaches.Add(() => {
-				initialized = false;
-				skuMap.Clear();
-			});
+			UnityEngine.Object.staticCaches.Add(() => initialized = false);
 		}
 
+		// One store here, and the game's skus are its skus.
 		public static void mapSku(string sku, string storeName, string storeSku)
 		{
-			Dictionary<string, string> stores;
-			if (!skuMap.TryGetValue(sku, out stores)) {
-				stores = new Dictionary<string, string>();
-				skuMap[sku] = stores;
-			}
-			stores[storeName] = storeSku;
 		}
 
 		public static void init(Options options)
