@@ -117,4 +117,71 @@ public class StoreTests
 		Assert.True(Engine.Quitting);
 		game.Clean();
 	}
+
+	const string Solo = "call menu tapUIbutton btnSolo\nwait 3\n";
+
+	// J35 (Android): the banner shows 10 s into the game; pausing and dying ask for an interstitial,
+	// and death hides the banner.
+	[Fact]
+	public void AndroidBannerAfterTenSecondsInterstitialOnPauseAndDeath()
+	{
+		var game = new GameRun(platform: "Android").Run("wait 4\n" + Solo + "wait 6");
+		Assert.False(game.Logged("[ads] banner shown"));
+		game.Run("wait 2");
+		Assert.True(game.Logged("[ads] banner shown (smart banner, bottom)"));
+		Assert.False(game.Logged("[ads] interstitial"));
+		game.Run("tap MenuBtn\nwait 0.5");
+		Assert.Equal("pause", GameManager.instance.state);
+		Assert.True(game.Logged("[ads] interstitial requested"));
+		game.Run("tap resumeGameBtn\nwait 0.5");
+		GameManager.instance.die("zombie", 0);
+		Assert.Equal("dead", GameManager.instance.state);
+		Assert.True(game.Logged("[ads] banner hidden"));
+		Assert.Equal(2, Engine.Lines.Count(l => l.StartsWith("[ads] interstitial requested")));
+		game.Clean();
+	}
+
+	// No ads on a desktop; none when ad-free (bought), and then exits, from the menu or the game, quit at once.
+	[Fact]
+	public void NoAdsOnDesktopOrWhenAdFree()
+	{
+		var game = new GameRun().Run("wait 4\n" + Solo + "wait 10");
+		Assert.False(game.Logged("[ads] banner"));
+		Stores.Paid = true;
+		try {
+			game = Menu("Android");
+			Buy(game, "btnShopNoAds");
+		} finally {
+			Stores.Paid = false;
+		}
+		game.Run(Solo + "wait 10\ntap MenuBtn\nwait 0.5\ntap exitGameBtn\nwait 0.5");
+		Assert.True(game.Logged("HUD showScreen hudPause"));
+		Assert.True(Engine.Quitting);
+		Assert.False(game.Logged("[ads] banner") || game.Logged("[ads] interstitial") || game.Logged("[ads] exit"));
+		game = new GameRun(game.Prefs).Run("wait 4\nkey Escape down\nwait 0.1\nkey Escape up\nwait 0.1");
+		Assert.True(Engine.Quitting);
+		Assert.False(game.Logged("[ads] exit"));
+		game.Clean();
+	}
+
+	// J30: the in-game shop's coin packs go to the App Store: unpaid, a fail alert and no coins;
+	// paid (set by the test), the coins.
+	[Fact]
+	public void GameShopCoinPacksThroughAppStore()
+	{
+		var game = new GameRun().Run("wait 4\n" + Solo + "tap ShopBtn\nwait 0.5\ntap shopZcoinOption1Btn\nwait 0.5");
+		Assert.Equal("shop", GameManager.instance.state);
+		Assert.True(game.Logged("[text] alertMessage: Purchase not completed."));
+		Assert.Equal(100, aa.instance.ppzcoins);
+		Stores.Paid = true;
+		try {
+			game.Run("tap shopZcoinOption2Btn\nwait 0.5");
+		} finally {
+			Stores.Paid = false;
+		}
+		Assert.True(game.Logged("[text] alertMessage: Purchase successful."));
+		Assert.True(game.Logged("[text] zcoinsRemaining: You have 5100 Z Coins"));
+		Assert.Equal(5100, aa.instance.ppzcoins);
+		game.Clean();
+	}
 }
