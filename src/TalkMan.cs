@@ -1,3 +1,7 @@
+/*
+ * The talk screen (hud.hudTalk, opened by the TalkBtn): closeTalk hides it, as ChatMan.closeChat
+ * does the chat panel; the caller then returns the game to playing.
+ */
 using UnityEngine;
 
 public class TalkMan : MonoBehaviour {
@@ -19,5 +23,12 @@ public class TalkMan : MonoBehaviour {
 		}
 	}
 
-	public void closeTalk(){ }
+	public void closeTalk(){
+		dd("TalkMan.closeTalk");
+		hud.instance.hudTalk.SetActive(false);
+	}
+
+	void dd(string msg){
+		print(msg);
+	}
 }

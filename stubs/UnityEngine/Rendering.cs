@@ -198,7 +198,20 @@ namespace UnityEngine
 		}
 		public Vector3 WorldToScreenPoint(Vector3 p) { return ToScreen(WorldToViewportPoint(p)); }
 
-		// One render pass: OnWillRenderObject to the enabled renderers this camera sees.
+		// Some part of the box lies between the near and far clip planes.
+		bool InDepth(Bounds b)
+		{
+			float min = float.MaxValue, max = float.MinValue;
+			for (int i = 0; i < 8; i++)
+			{
+				var c = b.center + Vector3.Scale(b.extents, new Vector3((i & 1) * 2 - 1, (i & 2) - 1, (i & 4) / 2 - 1));
+				float z = (Quaternion.Inverse(transform.rotation) * (c - transform.position)).z;
+				min = Math.Min(min, z); max = Math.Max(max, z);
+			}
+			return max >= nearClipPlane && min <= farClipPlane;
+		}
+
+		// One render pass: OnWillRenderObject to the enabled renderers this camera sees (in depth).
 		internal static void RenderAll()
 		{
 			foreach (var cam in FindObjectsOfType<Camera>().OrderBy(c => c.depth).ToList())
@@ -208,8 +221,7 @@ namespace UnityEngine
 				foreach (var r in FindObjectsOfType<Renderer>().ToList())
 				{
 					if (!r.enabled || r.destroyed || ((1 << r.gameObject.layer) & cam.cullingMask) == 0) continue;
-					var v = cam.WorldToViewportPoint(r.transform.position);
-					if (v.z < cam.nearClipPlane || v.z > cam.farClipPlane) continue;
+					if (!cam.InDepth(r.bounds)) continue;
 					foreach (var mb in r.gameObject.components.OfType<MonoBehaviour>().ToList()) if (mb.IsLive) Messages.Send(mb, "OnWillRenderObject");
 				}
 			}
