@@ -54,7 +54,6 @@ public static partial class Levels
 		var lq = Child(Child(water, "waterLQ"), "waterLQTiles", typeof(WaterBase));
 		foreach (var tiles in new[] { hq, lq })
 			Child(tiles, "waterTile", typeof(MeshRenderer), typeof(WaterTile)).At(0, -0.5f, 0).Layer("water").transform.localScale = new Vector3(4000, 1, 4000);
-		Obj("seafloor");
 		Obj("uSky", typeof(uSkyManager));
 
 		// cameras: the player's holders get parented to the player by GameManager.initPlayer
