@@ -82,7 +82,7 @@ namespace StandIn
 			foreach (var go in Objects.Concat(prefabs.Values).ToList())
 				foreach (Transform t in go.transform.AllChildren(true)) { t.gameObject.destroyed = true; foreach (var c in t.gameObject.components) c.destroyed = true; }
 			Objects.Clear(); Lines.Clear(); prefabs.Clear(); pendingDestroy.Clear(); coroutines.Clear(); invokes.Clear(); later.Clear();
-			BeforeUpdate = null; AfterFrame = null; Stores.Paid = false;
+			BeforeUpdate = null; AfterFrame = null;
 			Quitting = false; FrameCount = 0; LoadedLevel = ""; pendingLevel = null;
 			UnityEngine.Time.Reset(); Input.Reset(); PlayerPrefs.Reload(); Physics.Reset(); Ticker.all.Clear();
 			UnityEngine.Object.staticCaches.ForEach(c => c());
