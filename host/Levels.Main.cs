@@ -200,6 +200,9 @@ public static partial class Levels
 				if (f.FieldType != typeof(AnimationClip)) continue;
 				string n = f.Name.Replace("Animation", "");
 				var clip = new AnimationClip(n, n.StartsWith("punch") ? 0.6f : n.StartsWith("recoil") ? 0.3f : n == "hit" ? 0.8f : 1);
+				// punches and the melee swing reach the hand out to a zombie at its stopping distance, and back
+				if (n.StartsWith("punch") || n == "hit")
+					clip.SetCurve("Armature/spine/spine2/" + (n == "punchLeft" ? "left" : "right") + "HandTrigger", typeof(Transform), "localPosition.z", new AnimationCurve(new Keyframe(0, 0.3f), new Keyframe(clip.length / 2, 1), new Keyframe(clip.length, 0.3f)));
 				anim.AddClip(clip, n);
 				f.SetValue(a, clip);
 			}

@@ -1,5 +1,6 @@
 // Stand-in for Unity's legacy Animation, NavMeshAgent and audio (Unity can't be had here):
-// Animation plays named clips for their length (a Once clip ends and its state turns off),
+// Animation plays named clips for their length (a Once clip ends and its state turns off) and
+// moves the transforms its clips have position curves for,
 // NavMeshAgent goes straight to its destination at its speed, and audio keeps state (a clip
 // "plays" for its length). Nothing is drawn or heard.
 using System;
@@ -20,6 +21,30 @@ namespace UnityEngine
 		public WrapMode wrapMode;
 		public AnimationClip() { }
 		public AnimationClip(string name, float length) { this.name = name; this.length = length; }
+		internal readonly List<KeyValuePair<string, AnimationCurve>> curves = new List<KeyValuePair<string, AnimationCurve>>();
+		// The level table's stand-in for animated bones: a curve of localPosition.x/y/z of the child at the path.
+		public void SetCurve(string relativePath, Type type, string propertyName, AnimationCurve curve) { curves.Add(new KeyValuePair<string, AnimationCurve>(relativePath + "|" + propertyName, curve)); }
+	}
+
+	public struct Keyframe
+	{
+		public float time, value;
+		public Keyframe(float time, float value) { this.time = time; this.value = value; }
+	}
+
+	public class AnimationCurve
+	{
+		public Keyframe[] keys;
+		public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
+		// Straight lines between the keys.
+		public float Evaluate(float t)
+		{
+			int i = 0;
+			while (i < keys.Length && keys[i].time < t) i++;
+			if (i == 0 || i == keys.Length) return keys[Math.Min(i, keys.Length - 1)].value;
+			Keyframe a = keys[i - 1], b = keys[i];
+			return a.value + (b.value - a.value) * (t - a.time) / (b.time - a.time);
+		}
 	}
 
 	public class AnimationState
@@ -83,7 +108,8 @@ namespace UnityEngine
 		{
 			var s = this[name];
 			foreach (var o in states) if (o != s && (mode == PlayMode.StopAll || o.layer == s.layer)) { o.enabled = false; o.weight = 0; }
-			s.enabled = true; s.time = 0; s.weight = 1;
+			if (!s.enabled) s.time = 0; // a playing clip goes on, as in Unity
+			s.enabled = true; s.weight = 1;
 			return true;
 		}
 		public void CrossFade(string name) { Play(name); }
@@ -107,6 +133,20 @@ namespace UnityEngine
 				var w = s.Wrap;
 				if ((w == WrapMode.Once || w == WrapMode.Default) && (s.time >= s.length || s.time < 0)) { s.enabled = false; s.time = 0; }
 				else if (w == WrapMode.ClampForever) s.time = Mathf.Clamp(s.time, 0, s.length);
+				if (s.enabled) Sample(s.clip, s.length > 0 ? s.time % s.length : 0);
+			}
+		}
+
+		void Sample(AnimationClip c, float t)
+		{
+			foreach (var kv in c.curves)
+			{
+				var at = kv.Key.Split('|');
+				var tr = at[0] == "" ? transform : transform.Find(at[0]);
+				if (tr == null) continue;
+				var p = tr.localPosition;
+				p[at[1][at[1].Length - 1] - 'x'] = kv.Value.Evaluate(t);
+				tr.localPosition = p;
 			}
 		}
 		internal override void Wake()

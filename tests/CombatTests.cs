@@ -1,0 +1,219 @@
+using System.Linq;
+using StandIn;
+using UnityEngine;
+using Xunit;
+
+// J23-J28 in a solo game, the player at (0,0,20), 40 m from the ztown zombies' centre.
+public class CombatTests
+{
+	static GameRun Solo()
+	{
+		var game = new GameRun().Run("wait 4\ncall menu tapUIbutton btnSolo\nwait 3\nmove playerID1 0 0 20\nwait 5");
+		Player.rotation = Quaternion.identity;
+		return game;
+	}
+	static Transform Player { get { return GameManager.instance.player.transform; } }
+	static ZombieProps Zombie(string name) { return GameRun.Comp<ZombieProps>("zombieztown" + name); }
+
+	// The zombie stands that far in front of the player, facing it.
+	static ZombieProps Face(string name, float dist)
+	{
+		var z = Zombie(name);
+		z.transform.position = Player.position + Player.forward * dist;
+		z.transform.rotation = Quaternion.LookRotation(-Player.forward);
+		return z;
+	}
+
+	// The player looks a little down; the thing stands where the screen centre's ray is 1 m high.
+	static void Aim(GameRun game, Transform t)
+	{
+		game.Run("axis LookUpDown -1\nwait 0.04\naxis LookUpDown 0\nwait 0.02");
+		var ray = GameManager.instance.cameraMain.ViewportPointToRay(new Vector3(0.5f, 0.5f, 0));
+		var p = ray.GetPoint((ray.origin.y - 1) / -ray.direction.y);
+		t.position = new Vector3(p.x, 0, p.z);
+	}
+
+	// A gun in hand through LocalPlayerMove.setHoldItem, with the hand item InvManager would hold.
+	static void HoldGun()
+	{
+		var gun = new GameObject("hand-gunak47", typeof(ItemProps));
+		gun.GetComponent<ItemProps>().firepoint = gun.transform;
+		InvManager.instance.currentHandItem = gun;
+		Player.GetComponent<LocalPlayerMove>().setHoldItem("hand-gunak47", "hand-gunak47", "gun");
+	}
+
+	// J23: a shot costs one round (saved), hits a zombie, puts debris on a prop; at 0, "noammo".
+	[Fact]
+	public void GunShotsHitByLayerAndUseAmmo()
+	{
+		var game = Solo();
+		HoldGun();
+		var z = Zombie("Male0");
+		Aim(game, z.transform);
+		game.Run("tap FireGun");
+		Assert.Equal(99, aa.instance.ppammo);
+		Assert.Equal(99, PlayerPrefs.GetInt("ppammo"));
+		Assert.InRange(z.health, 1000 - 570, 1000 - 506);
+		z.transform.position = new Vector3(0, 0, 60);
+		var crate = new GameObject("crate", typeof(BoxCollider)).Layer("staticobjects").Tag("prop-wood");
+		crate.GetComponent<BoxCollider>().center = Vector3.up;
+		Aim(game, crate.transform);
+		game.Run("wait 0.1\ntap FireGun");
+		Assert.Equal(1, DamageMan.instance.PSbulletDebris.playCount);
+		aa.instance.ppammo = 0;
+		game.Run("wait 0.2\ntap FireGun");
+		Assert.Equal(0, aa.instance.ppammo);
+		Assert.Contains(Object.FindObjectsOfType<AudioSource>(), a => a.clip != null && a.clip.name == "noammo");
+		game.Clean();
+	}
+
+	// J24: the melee swing carries the weapon into the zombie: damage by weapon.
+	[Theory]
+	[InlineData("hand-machete", 340)]
+	[InlineData("hand-rollingpin", 405)]
+	[InlineData("hand-crowbar", 250)]
+	public void MeleeSwingHitsZombieByWeapon(string weapon, int damage)
+	{
+		var game = Solo();
+		var w = new GameObject(weapon, typeof(BoxCollider), typeof(meleeTrigger));
+		w.GetComponent<BoxCollider>().isTrigger = true;
+		w.GetComponent<BoxCollider>().size = Vector3.one * 0.3f;
+		w.transform.SetParent(Player.GetComponent<NetworkPlayerMove>().weaponBone.transform, false);
+		Player.GetComponent<LocalPlayerMove>().setHoldItem(weapon, weapon, "melee");
+		var z = Face("Male0", 1.15f);
+		game.Run("tap FireMelee\nwait 1");
+		Assert.Equal(1000 - damage, z.health);
+		game.Clean();
+	}
+
+	// J25: an empty hand punches a zombie in reach only while a punch clip plays, once a 0.7 s.
+	[Fact]
+	public void PunchHitsWhileClipPlays()
+	{
+		var game = Solo();
+		var z = Face("Male0", 1.15f);
+		game.Run("tap FirePunch\nwait 0.5");
+		Assert.Contains(1000 - z.health, new[] { 150, 205 });
+		game.Clean();
+	}
+
+	// J26: a zombie's blow shows on the health bar.
+	[Fact]
+	public void ZombieBlowShowsOnHealthBar()
+	{
+		var game = Solo();
+		Face("Male0", 1.15f);
+		game.Run("wait 1");
+		var pm = PlayerManager.instance;
+		Assert.Equal(845, pm.health);
+		Assert.Equal(8.46f, pm.hudHealthBar.transform.localScale.x, 3);
+		game.Clean();
+	}
+
+	// J26 rules: player hits are ignored in PvP-off rooms and from a turd; a 4th gunshot leaves 1.
+	[Fact]
+	public void PlayerHitRules()
+	{
+		var game = Solo();
+		var pm = PlayerManager.instance;
+		Singleton<pubs>.Instance.room_pv = "1";
+		pm.registerHit("gun", "hand-gunak47", 100, 1, "player", 1, "player");
+		Assert.Equal(1000, pm.health);
+		Singleton<pubs>.Instance.room_pv = "0";
+		pm.shieldFrom(1);
+		Assert.Equal(1, aa.instance.ppturd);
+		pm.registerHit("gun", "hand-gunak47", 100, 1, "player", 1, "player");
+		Assert.Equal(1000, pm.health);
+		PhotonNetwork.SetPlayerCustomProperties(new ExitGames.Client.Photon.Hashtable { { "td", "0" } });
+		for (int i = 0; i < 3; i++) pm.registerHit("gun", "hand-gunak47", 100, 1, "player", 1, "player");
+		Assert.Equal(700, pm.health);
+		pm.registerHit("gun", "hand-gunak47", 0, 1, "player", 1, "player");
+		Assert.Equal(1, pm.health);
+		game.Clean();
+	}
+
+	// Turd mode: weak blows on zombies; over four gunshots in a row on a player shields him from us.
+	[Fact]
+	public void TurdModeDamageRules()
+	{
+		var game = Solo();
+		aa.instance.ppturd = 1;
+		var z = Face("Male0", 1.15f);
+		game.Run("tap FirePunch\nwait 0.7");
+		Assert.Equal(950, z.health);
+		aa.instance.ppturd = 0;
+		var other = (GameObject)Object.Instantiate(Engine.Prefab("Player"), new Vector3(0, 0, 90), Quaternion.identity);
+		other.GetComponent<PhotonView>().ownerId = 2;
+		for (int i = 0; i < 5; i++) DamageMan.instance.hit("gun", "hand-gunak47", 550, Vector3.zero, 1, "player", other, Vector3.zero, Vector3.zero, 0);
+		Assert.Contains("~2/", (string)Runner.Member(PlayerManager.instance, "sfrom"));
+		game.Clean();
+	}
+
+	// J27: eaten by zombies: die screen and reason, the ragdoll the die camera circles and the
+	// zombies eat, then "testmenu" after the die time.
+	[Fact]
+	public void EatenByZombiesDiesAndReturnsToMenu()
+	{
+		var game = Solo();
+		Face("Male0", 1.15f);
+		game.Run("wait 10");
+		Assert.Equal("dead", GameManager.instance.state);
+		Assert.Equal("EATEN BY ZOMBIES.", GameManager.instance.dieReason);
+		var rd = GameObject.Find("deadplayer1");
+		Assert.Equal("deadplayer", rd.tag);
+		Assert.Same(rd.transform, GameRun.Comp<RotateAndOrbit>("cameraDie").target);
+		game.Run("wait 5");
+		Assert.True(game.Logged("[text] dieMessage: EATEN BY ZOMBIES."));
+		Assert.Equal("eatdeadplayer", Zombie("Male0").GetComponent<zombieNav>().state);
+		game.Run("wait 4");
+		Assert.Equal("testmenu", Application.loadedLevelName);
+		game.Clean();
+	}
+
+	// J28: zombies wander, chase a near player, die of two shots (kill and coin credited, ragdoll
+	// pushed) and come back at a waypoint 5-10 s later.
+	[Fact]
+	public void ZombiesChaseDieAndRespawn()
+	{
+		var game = Solo();
+		var z = Zombie("Male0");
+		var nav = z.GetComponent<zombieNav>();
+		var was = z.transform.position;
+		game.Run("wait 1");
+		Assert.Equal("walk", nav.state);
+		Assert.NotEqual(was, z.transform.position);
+		z.transform.position = Player.position + Player.forward * 8;
+		game.Run("wait 0.1");
+		Assert.Equal("chaseplayer", nav.state);
+		HoldGun();
+		int kills = aa.instance.ppzkills, coins = aa.instance.ppzcoins;
+		Aim(game, z.transform);
+		game.Run("tap FireGun\nwait 0.2\ntap FireGun");
+		Assert.Equal(kills + 1, aa.instance.ppzkills);
+		Assert.Equal(coins + 1, aa.instance.ppzcoins);
+		Assert.Equal("dead", nav.state);
+		var rd = GameObject.FindGameObjectsWithTag("zombieRDmale").Single();
+		Assert.True(rd.transform.Find("Armature").GetComponent<Rigidbody>().velocity.y > 0);
+		Assert.Equal(Vector3.zero, z.transform.position);
+		game.Run("wait 10.2");
+		Assert.Equal("walk", nav.state);
+		Assert.InRange(Vector3.Distance(z.transform.position, new Vector3(0, 0, 60)), 0, 12);
+		game.Clean();
+	}
+
+	// Zombies show one of three textures; a group is active only while a player is near it.
+	[Fact]
+	public void ZombieTexturesAndProximity()
+	{
+		var game = Solo();
+		var zm = GameRun.Comp<ZombieManager>("ZombieManager");
+		foreach (var z in zm.zombies.Select(z => z.GetComponent<ZombieProps>()))
+			Assert.Same(zm.zombieTextures[z.texno - 1], z.skinMesh.material.mainTexture);
+		Assert.True(zm.zombies_ztown.activeSelf);
+		Assert.False(zm.zombies_cleo.activeSelf);
+		game.Run("move playerID1 400 0 20\nwait 5");
+		Assert.False(zm.zombies_ztown.activeSelf);
+		Assert.True(zm.zombies_cleo.activeSelf);
+		game.Clean();
+	}
+}
