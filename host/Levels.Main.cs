@@ -47,8 +47,7 @@ public static partial class Levels
 		Obj("spawnPlayer2").Tag("spawnPlayer").At(150, 0, 120).transform.localScale = new Vector3(20, 1, 20);
 		Obj("spawnInventory1").Tag("spawnInventory").At(10, 0, 20).transform.localScale = new Vector3(20, 1, 20);
 		Obj("spawnCar1").Tag("spawnCar").At(-30, 0, 10).transform.localScale = new Vector3(10, 1, 10);
-		LeaveEmpty.UnionWith(new[] { "WaterTile.reflection", "WaterTile.waterBase", "GameManager.cameraFog", "GameManager.cameraRadar",
-			"WaterBase.lastCamera", "WaterBase.lastTile", "PlanarReflection.lastCamera", "PlanarReflection.lastTile" });
+		LeaveEmpty.UnionWith(new[] { "WaterTile.reflection", "WaterTile.waterBase", "GameManager.cameraFog", "GameManager.cameraRadar" });
 		var water = Obj("water");
 		var hq = Child(Child(water, "waterHQ"), "waterHQTiles", typeof(PlanarReflection), typeof(WaterBase));
 		var lq = Child(Child(water, "waterLQ"), "waterLQTiles", typeof(WaterBase));

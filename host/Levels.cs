@@ -74,7 +74,7 @@ public static partial class Levels
 		foreach (var go in built.ToList())
 			foreach (var c in go.GetComponents<MonoBehaviour>())
 			{
-				if (c.GetType().Assembly != typeof(aa).Assembly && c.GetType().Namespace != null) continue;
+				if (c.GetType().Assembly != typeof(aa).Assembly) continue;
 				foreach (var f in c.GetType().GetFields(Public))
 				{
 					if (LeaveEmpty.Contains(c.GetType().Name + "." + f.Name)) continue;
