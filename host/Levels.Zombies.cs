@@ -65,7 +65,7 @@ public static partial class Levels
 		var skin = Child(z, "zombieSkin", typeof(SkinnedMeshRenderer)).GetComponent<SkinnedMeshRenderer>();
 		var hand = Child(z, "zombieRightHandTrigger", typeof(BoxCollider)).At(0, 1.2f, 0.3f)
 			.With<BoxCollider>(b => { b.isTrigger = true; b.size = Vector3.one * 0.25f; b.enabled = false; });
-		hand.layer = 2;
+		hand.layer = 2; // Ignore Raycast: shots pass the trigger
 		var anim = z.GetComponent<Animation>();
 		z.With<ZombieProps>(p => { p.skinMesh = skin; p.zombieArea = area; p.bloodSplatPoint = Child(z, "bloodSplatPoint").At(0, 1.5f, 0).transform; });
 		z.With<zombieNav>(n =>
