@@ -38,7 +38,7 @@ public static partial class Levels
 		Obj("AdManager", typeof(AdManager));
 		Obj("zombieIntro", typeof(Animation), typeof(BoxCollider), typeof(Rigidbody), typeof(zombieIntroAnimations)).At(6, 0, 8)
 			.With<zombieIntroAnimations>(z => z.moveit = true);
-		Obj("stopper", typeof(BoxCollider)).At(-2, 0, 8).With<BoxCollider>(b => b.isTrigger = true);
+		Obj("stopper", typeof(BoxCollider)).At(6, 0, 2).With<BoxCollider>(b => b.isTrigger = true);
 	}
 
 	// A radio group panel with its child buttons.

@@ -26,6 +26,7 @@ public static partial class Levels
 		Engine.Levels["loader"] = Loader;
 		Engine.Levels["menu"] = Menu;
 		Engine.Levels["testmenu"] = Menu;
+		Engine.Levels["components"] = Components;
 	}
 
 	static void Loader()

@@ -118,8 +118,9 @@ public class Runner
 			foreach (var m in Messages.Find(mb.GetType(), method))
 			{
 				var ps = m.GetParameters();
-				if (ps.Length != (arg == null ? 0 : 1)) continue;
-				object[] args = arg == null ? new object[0] : new[] { Arg(ps[0].ParameterType, arg) };
+				var words = arg == null ? new string[0] : ps.Length > 1 ? arg.Split(' ') : new[] { arg };
+				if (ps.Length != words.Length) continue;
+				object[] args = ps.Select((p, i) => Arg(p.ParameterType, words[i])).ToArray();
 				Messages.Send(mb, method, args);
 				return;
 			}
@@ -132,6 +133,9 @@ public class Runner
 		if (t == typeof(float)) return F(s);
 		if (t == typeof(bool)) return bool.Parse(s);
 		if (t == typeof(GameObject)) return Need(s);
+		var v = t == typeof(Vector3) || t == typeof(Quaternion) ? s.Split(',').Select(F).ToArray() : null;
+		if (t == typeof(Vector3)) return new Vector3(v[0], v[1], v[2]);
+		if (t == typeof(Quaternion)) return Quaternion.Euler(v[0], v[1], v[2]);
 		return s;
 	}
 
@@ -166,7 +170,7 @@ public class Runner
 		}
 		var comp = go.GetComponents<Component>().FirstOrDefault(c => c.GetType().Name == parts[2]);
 		if (comp == null) throw new Exception(go.name + " has no " + parts[2]);
-		Engine.Log("> " + go.name + "." + parts[2] + "." + parts[3] + " = " + Show(Member(comp, parts[3])));
+		Engine.Log("> " + go.name + "." + parts[2] + "." + parts[3] + " = " + Show(parts[3].Split('.').Aggregate((object)comp, Member)));
 	}
 
 	public static object Member(object o, string name)

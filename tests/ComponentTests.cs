@@ -1,0 +1,177 @@
+// J37: the scene components run when placed, by the host's `spawn` or in the "components" level.
+using UnityEngine;
+using Xunit;
+
+public class ComponentTests
+{
+	static GameRun Components(string script = "")
+	{
+		return new GameRun().Run("wait 3.1\nlevel components\n" + script);
+	}
+
+	static GameObject Go(string name) { return Runner.Find(name); }
+
+	// The menu's intro zombie walks and stops, its animation too, at the stopper.
+	[Fact]
+	public void IntroZombieWalksUntilItsStopper()
+	{
+		var game = new GameRun().Run("wait 3.5");
+		var z = GameRun.Comp<zombieIntroAnimations>("zombieIntro");
+		Assert.True(z.moveit);
+		Assert.True(z.GetComponent<Animation>().IsPlaying("defAnimation"));
+		game.Run("wait 1.5");
+		Assert.False(z.moveit);
+		Assert.False(z.GetComponent<Animation>().isPlaying);
+		Assert.InRange(z.transform.position.z, 2, 4);
+		game.Clean();
+	}
+
+	// turdlite blinks every 0.3 s; textureScroll scrolls with time, offsetter shifts once.
+	[Fact]
+	public void LightBlinksAndTexturesMove()
+	{
+		var game = Components("spawn scroll textureScroll MeshRenderer\nspawn off offsetter MeshRenderer\nwait 0.1");
+		var light = GameRun.Comp<Light>("turd");
+		bool was = light.enabled;
+		game.Run("wait 0.3");
+		Assert.NotEqual(was, light.enabled);
+		game.Run("wait 0.3");
+		Assert.Equal(was, light.enabled);
+		Assert.Equal(Time.time * 0.5f, GameRun.Comp<Renderer>("scroll").material.mainTextureOffset.x, 3);
+		Assert.Equal(0.25f, GameRun.Comp<Renderer>("off").material.mainTextureOffset.x);
+		game.Clean();
+	}
+
+	// The start icon shows alone; showIcon hides the rest and shows the one named.
+	[Fact]
+	public void IconsHideByPrefixAndShowByName()
+	{
+		var game = Components("wait 0.1");
+		Assert.True(GameRun.Comp<Renderer>("handGun").enabled);
+		Assert.False(GameRun.Comp<Renderer>("headCap").enabled);
+		game.Run("call icons showIcon headCap");
+		Assert.False(GameRun.Comp<Renderer>("handGun").enabled);
+		Assert.True(GameRun.Comp<Renderer>("headCap").enabled);
+		Assert.Equal("headCap", GameRun.Member("icons", "InventoryIconManager", "currentIcon"));
+		game.Clean();
+	}
+
+	// An empty pool makes a new instance; a recycled one is handed out again, placed and restarted.
+	[Fact]
+	public void PoolHandsOutAndRecycles()
+	{
+		var game = Components("call pool Instanciate 1,2,3 0,90,0\nspawn old\ncall pool Recycle old");
+		Assert.Equal(new Vector3(1, 2, 3), Go("ball(Clone)").transform.position);
+		var old = Go("old");
+		Assert.False(old.activeSelf);
+		Assert.Equal(1, GameRun.Member("pool", "ObjectPool", "Count"));
+		game.Run("call pool Instanciate 4,5,6 0,0,0");
+		Assert.True(old.activeSelf);
+		Assert.Null(old.transform.parent);
+		Assert.Equal(new Vector3(4, 5, 6), old.transform.position);
+		Assert.Equal(0, GameRun.Member("pool", "ObjectPool", "Count"));
+		game.Clean();
+	}
+
+	// The scrollbar sets the Vertical axis; netRBmove pushes forward by it and turns by Horizontal.
+	[Fact]
+	public void ScrollbarAxisDrivesTheCar()
+	{
+		var game = Components("call scrollbar HandleInput 0.75\naxis Horizontal 1\nspawn net netRBmove Rigidbody\nwait 0.1");
+		Assert.Equal(0.5f, Input.GetAxis("Vertical"));
+		var net = Go("net");
+		Assert.Equal(8, net.transform.eulerAngles.y, 1);
+		Assert.Equal(4, net.GetComponent<Rigidbody>().velocity.z, 1);
+		game.Clean();
+	}
+
+	// zombieAreaTrigger reports what enters it; ZombieRD takes its texture from ZombieManager.
+	[Fact]
+	public void AreaReportsEntriesAndRagdollTakesTexture()
+	{
+		var game = Components("spawn visitor Rigidbody BoxCollider\nwait 0.1\ncall ragdoll setTexture 2");
+		Assert.True(game.Logged("enter zombie trigger=Untagged"));
+		Assert.Equal("zombieTextures1", GameRun.Comp<SkinnedMeshRenderer>("ragdoll").material.mainTexture.name);
+		game.Clean();
+	}
+
+	// The follow cameras go behind and above their target, and after it when it moves.
+	[Fact]
+	public void FollowCamerasFollowTheirTarget()
+	{
+		var game = Components("spawn target\nspawn cs SmoothFollowCS\nspawn csn SmoothFollowCSNew\nspawn scar SmoothFollowCar\nwait 3");
+		Go("target").transform.position = new Vector3(100, 0, 0);
+		game.Run("wait 3");
+		foreach (var cam in new[] { "cs", "csn", "scar" })
+		{
+			var p = Go(cam).transform.position;
+			Assert.InRange(p.x, 99, 101);
+			Assert.InRange(p.z, -11, -2);
+			Assert.InRange(p.y, 2, 6);
+		}
+		game.Clean();
+	}
+
+	// zombieAI goes round the wall to "playerID1", stops by it, and dies at zero health.
+	[Fact]
+	public void ZombieChasesPlayerAroundWallAndDies()
+	{
+		var game = Components("call zombie init");
+		var z = Go("zombie").transform;
+		var wall = GameRun.Comp<BoxCollider>("wall").bounds;
+		for (int i = 0; i < 500; i++)
+		{
+			game.Runner.Frame();
+			Assert.False(wall.Contains(z.position));
+		}
+		Assert.InRange(Vector3.Distance(z.position, Go("playerID1").transform.position), 1, 2.5f);
+		game.Run("call zombie reduceHealth 60");
+		Assert.True(z.GetComponent<Rigidbody>().isKinematic);
+		game.Run("call zombie reduceHealth 60\ncall zombie reduceHealth 60");
+		Assert.False(z.GetComponent<Rigidbody>().isKinematic);
+		Assert.Equal(-20, GameRun.Member("zombie", "zombieAI", "health"));
+		game.Clean();
+	}
+
+	// ZombieAnimations starts idle and crossfades to the state asked.
+	[Fact]
+	public void ZombieAnimationsPlayTheirStates()
+	{
+		var game = Components("spawn zan ZombieAnimations Animation\nwait 0.1");
+		var anim = GameRun.Comp<Animation>("zan");
+		Assert.True(anim.IsPlaying("idleAnimation"));
+		game.Run("call zan setAnimState run");
+		Assert.True(anim.IsPlaying("runAnimation"));
+		Assert.False(anim.IsPlaying("idleAnimation"));
+		Assert.Equal(17, GameRun.Member("zan", "ZombieAnimations", "currentAnimState"));
+		game.Clean();
+	}
+
+	// testzNetwork: a state set goes to all by RPC; only the master ends the dead time.
+	[Fact]
+	public void ZombieStateSyncsFromTheMaster()
+	{
+		var game = Components("spawn tzn PhotonView testzNetwork\nwait 0.1\ncall tzn activate\ncall tzn setState dead\nwait 5.2");
+		Assert.True(game.Logged("RPC zombie.rpc_setstate state =dead"));
+		Assert.Equal("dead", GameRun.Member("tzn", "testzNetwork", "state"));
+		PhotonNetwork.offlineMode = true;
+		PhotonNetwork.CreateRoom("solo");
+		game.Run("call tzn setState dead\nwait 4.9");
+		Assert.Equal("dead", GameRun.Member("tzn", "testzNetwork", "state"));
+		game.Run("wait 0.2");
+		Assert.Equal("reactivating", GameRun.Member("tzn", "testzNetwork", "state"));
+		game.Clean();
+	}
+
+	// ManagerUI routes a button; timeSinceStart keeps the time; ingameMenu goes to "testmenu" on a click.
+	[Fact]
+	public void UiComponentsRouteKeepTimeAndLeave()
+	{
+		var game = Components("spawn mui ManagerUI\nspawn tss timeSinceStart\nspawn igm ingameMenu\nwait 0.1\ncall mui onclickBtn btnPlay");
+		Assert.True(game.Logged("clicked button btnPlay"));
+		Assert.Equal(Time.time, timeSinceStart.SinceTime);
+		game.Run("mouse 0 0 down\nwait 0.1");
+		Assert.Equal("testmenu", Application.loadedLevelName);
+		game.Clean();
+	}
+}
