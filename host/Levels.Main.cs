@@ -47,8 +47,7 @@ public static partial class Levels
 		Obj("spawnPlayer2").Tag("spawnPlayer").At(150, 0, 120).transform.localScale = new Vector3(20, 1, 20);
 		Obj("spawnInventory1").Tag("spawnInventory").At(10, 0, 20).transform.localScale = new Vector3(20, 1, 20);
 		Obj("spawnCar1").Tag("spawnCar").At(-30, 0, 10).transform.localScale = new Vector3(10, 1, 10);
-		LeaveEmpty.UnionWith(new[] { "WaterTile.reflection", "WaterTile.waterBase", "GameManager.cameraFog", "GameManager.cameraRadar",
-			"WaterBase.lastCamera", "WaterBase.lastTile", "PlanarReflection.lastCamera", "PlanarReflection.lastTile" });
+		LeaveEmpty.UnionWith(new[] { "WaterTile.reflection", "WaterTile.waterBase", "GameManager.cameraFog", "GameManager.cameraRadar" });
 		var water = Obj("water");
 		var hq = Child(Child(water, "waterHQ"), "waterHQTiles", typeof(PlanarReflection), typeof(WaterBase));
 		var lq = Child(Child(water, "waterLQ"), "waterLQTiles", typeof(WaterBase));
@@ -200,6 +199,9 @@ public static partial class Levels
 				if (f.FieldType != typeof(AnimationClip)) continue;
 				string n = f.Name.Replace("Animation", "");
 				var clip = new AnimationClip(n, n.StartsWith("punch") ? 0.6f : n.StartsWith("recoil") ? 0.3f : n == "hit" ? 0.8f : 1);
+				// punches and the melee swing reach the hand out to a zombie at its stopping distance, and back
+				if (n.StartsWith("punch") || n == "hit")
+					clip.SetCurve("Armature/spine/spine2/" + (n == "punchLeft" ? "left" : "right") + "HandTrigger", typeof(Transform), "localPosition.z", new AnimationCurve(new Keyframe(0, 0.3f), new Keyframe(clip.length / 2, 1), new Keyframe(clip.length, 0.3f)));
 				anim.AddClip(clip, n);
 				f.SetValue(a, clip);
 			}
