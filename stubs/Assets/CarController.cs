@@ -1,7 +1,8 @@
 // Stand-in for Unity Standard Assets' CarController (wheel-collider car physics). It is a
 // stand-in because the real assets (and a physics engine) can't be had here. Plain kinematic
 // model: accelerate, brake, reverse and coast along the car's forward axis, and turn by the
-// steering angle the way a car with that wheelbase would. CarUserControl calls Move.
+// steering angle the way a car with that wheelbase would. CarUserControl calls Move. With a
+// Rigidbody on the car its speed lives in the body's velocity, and a kinematic body stays put.
 using System;
 using UnityEngine;
 
@@ -37,6 +38,12 @@ public class CarController : MonoBehaviour
 	public void Move(float steering, float accel, float footbrake, float handbrake)
 	{
 		float dt = Time.deltaTime;
+		Rigidbody body = GetComponent<Rigidbody>();
+		if (body != null) {
+			if (body.isKinematic)
+				return;
+			speed = body.velocity.magnitude * Mathf.Sign(Vector3.Dot(body.velocity, transform.forward));
+		}
 		steering = Mathf.Clamp(steering, -1f, 1f);
 		accel = Mathf.Clamp01(accel);
 		float brake = Mathf.Clamp01(-footbrake);
@@ -61,6 +68,8 @@ public class CarController : MonoBehaviour
 		if (accel <= 0f && brake <= 0f && handbrake <= 0f)
 			speed = Toward(speed, 0f, coastDeceleration * dt);
 		speed = Mathf.Clamp(speed, -maxReverseSpeed, maxSpeed);
+		if (body != null)
+			body.velocity = transform.forward * speed;
 
 		float travel = speed * dt;
 		if (travel == 0f)
