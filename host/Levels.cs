@@ -28,6 +28,7 @@ public static partial class Levels
 		Engine.Levels["testmenu"] = Menu;
 		Engine.Levels["main"] = MainLevel;
 		Engine.PrefabBuilders["Player"] = Player;
+		Engine.Levels["components"] = Components;
 	}
 
 	static void Loader()
