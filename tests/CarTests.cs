@@ -18,12 +18,10 @@ public class CarTests
 		return player;
 	}
 
-	// A player sitting in that seat (as a remote player would).
+	// Another player's avatar sitting in that seat.
 	static void Occupy(string seat)
 	{
-		var go = new GameObject("someone");
-		go.tag = "Player";
-		go.transform.parent = Car0.Find(seat);
+		((GameObject)Object.Instantiate(StandIn.Engine.Prefab("Player"))).transform.parent = Car0.Find(seat);
 	}
 
 	// J31: walk into car0's trigger, VehicleBtn: the master gives the driver seat; the throttle
