@@ -73,15 +73,18 @@ public class ComponentTests
 		game.Clean();
 	}
 
-	// The scrollbar sets the Vertical axis; netRBmove pushes forward by it and turns by Horizontal.
+	// The scrollbar sets the Vertical axis; netRBmove and testcar drive forward by it and turn by Horizontal.
 	[Fact]
-	public void ScrollbarAxisDrivesTheCar()
+	public void ScrollbarAxisDrivesTheCars()
 	{
-		var game = Components("call scrollbar HandleInput 0.75\naxis Horizontal 1\nspawn net netRBmove Rigidbody\nwait 0.1");
+		var game = Components("call scrollbar HandleInput 0.75\naxis Horizontal 1\nspawn net netRBmove Rigidbody\nspawn car Rigidbody CarController CarUserControl testcar\nwait 0.1");
 		Assert.Equal(0.5f, Input.GetAxis("Vertical"));
 		var net = Go("net");
 		Assert.Equal(8, net.transform.eulerAngles.y, 1);
 		Assert.Equal(4, net.GetComponent<Rigidbody>().velocity.z, 1);
+		var car = Go("car");
+		Assert.Equal(0.32f, car.GetComponent<CarController>().CurrentSpeed, 2);
+		Assert.True(car.transform.position.z > 0 && car.transform.eulerAngles.y > 0);
 		game.Clean();
 	}
 
