@@ -30,6 +30,7 @@ public static partial class Levels
 			m.cameraHud = cam.GetComponent<Camera>();
 			m.shopCheckMarks = new GameObject[8];
 			m.btnActiveGame = gameBtn;
+			m.activeGamesContainer = Obj("activeGamesList").transform;
 			m.btnTop50 = topBtn;
 		});
 		Obj("SoundManager", typeof(SoundManager));

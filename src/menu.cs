@@ -704,7 +704,7 @@ public class menu : Photon.MonoBehaviour {
 				arooms[i,5]=(string)sp["sv"];
 				arooms[i,6]=(string)sp["pv"];
 				arooms[i,7]=(string)sp["ps"];
-				arooms[i,8]=(string)sp["mp"];
+				arooms[i,8]=(string)sp["sd"];
 				
 				Debug.Log("maxplayers=" + arooms[i,3]);
 				

@@ -38,8 +38,10 @@ namespace GameServer
 			web.Start();
 			Console.WriteLine("GameServer: web API on " + web.BaseUrl + " (data " + dataDir + ")");
 
-			// Photon server stand-in: start it here on photonPort (its own files in this folder).
-			Console.WriteLine("GameServer: Photon port " + photonPort + " (Photon server stand-in not here yet)");
+			PhotonServer photon = new PhotonServer(photonPort);
+			photon.Log = Console.WriteLine;
+			photon.Start();
+			Console.WriteLine("GameServer: Photon server on 127.0.0.1:" + photon.Port);
 
 			ManualResetEventSlim stop = new ManualResetEventSlim();
 			using PosixSignalRegistration sigint = PosixSignalRegistration.Create(PosixSignal.SIGINT, c => { c.Cancel = true; stop.Set(); });
@@ -47,6 +49,7 @@ namespace GameServer
 			stop.Wait();
 
 			web.Stop();
+			photon.Stop();
 			Console.WriteLine("GameServer: stopped");
 			return 0;
 		}

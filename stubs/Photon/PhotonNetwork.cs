@@ -1,6 +1,7 @@
 // Stand-in for the Photon PUN client (PhotonNetwork, Photon.MonoBehaviour, PhotonView, PhotonPlayer,
 // PhotonStream, RoomInfo, RoomOptions, [RPC] ...; Photon can't be had here). Offline mode runs in the
-// process; callbacks go to every active MonoBehaviour by name, private methods included, as PUN does.
+// process; online goes through Net.cs to the server stand-in. Callbacks go to every active
+// MonoBehaviour by name, private methods included, as PUN does.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -102,7 +103,7 @@ public class PhotonView : UnityEngine.MonoBehaviour
 		PhotonNetwork.RPC(this, methodName, target, parameters ?? new object[0]);
 	}
 
-	public static PhotonView Find(int viewID) { return PhotonNetwork.Views().FirstOrDefault(v => v.viewID == viewID); }
+	public static PhotonView Find(int viewID) { PhotonNetwork.NumberSceneViews(); return PhotonNetwork.Views().FirstOrDefault(v => v.viewID == viewID); }
 	public override string ToString() { return "View (" + viewID + ") " + gameObject.name; }
 }
 
@@ -260,8 +261,24 @@ public static class PhotonNetwork
 		return go;
 	}
 
+	// Scene views get IDs in the level table's order, the same on every client.
+	internal static void NumberSceneViews()
+	{
+		int n = Views().Where(v => v.isSceneView).Select(v => v.viewID).DefaultIfEmpty(0).Max();
+		foreach (var v in Views()) if (v.isSceneView && v.viewID == 0) v.viewID = ++n;
+	}
+
+	// OnPhotonSerializeView of the view's observed component, or of each one on its object.
+	internal static void Serialize(PhotonView view, PhotonStream stream, PhotonPlayer sender)
+	{
+		var info = new PhotonMessageInfo(sender, time, view);
+		var observers = view.observed != null ? new Component[] { view.observed } : view.GetComponents<UnityEngine.MonoBehaviour>();
+		foreach (var c in observers) Messages.Send(c, "OnPhotonSerializeView", stream, info);
+	}
+
 	internal static void RPC(PhotonView view, string method, PhotonTargets target, object[] args)
 	{
+		if (view.viewID == 0) NumberSceneViews();
 		bool here = target == PhotonTargets.All || target == PhotonTargets.AllBuffered || target == PhotonTargets.AllViaServer
 			|| (target == PhotonTargets.MasterClient && (isMasterClient || offlineMode));
 		if (!offlineMode && inRoom && !(target == PhotonTargets.MasterClient && isMasterClient)) Net.SendRPC(view, method, target, args);
