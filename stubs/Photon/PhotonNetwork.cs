@@ -93,7 +93,7 @@ public class PhotonView : UnityEngine.MonoBehaviour
 	public int viewID;
 	public int ownerId;
 	public int instantiationId;
-	public Component observed;
+	public Component observed { get; set; }
 	public bool isSceneView { get { return instantiationId == 0; } }
 	public bool isMine { get { return PhotonNetwork.offlineMode || (ownerId == 0 ? PhotonNetwork.isMasterClient : PhotonNetwork.player != null && ownerId == PhotonNetwork.player.ID); } }
 	public PhotonPlayer owner { get { return PhotonPlayer.Find(ownerId); } }
