@@ -65,7 +65,7 @@ namespace GameServer
 			if (listener == null) return;
 			listener.Stop();
 			listener = null;
-			lock (gate) foreach (Client c in clients.ToList()) c.Tcp.Close();
+			lock (gate) foreach (Client c in clients.ToList()) c.Tcp.Client.Shutdown(SocketShutdown.Both);
 		}
 
 		private void Accept(TcpListener l)

@@ -66,7 +66,8 @@ internal static class Net
 
 	static void Close()
 	{
-		try { tcp.Close(); } catch (Exception) { }
+		try { tcp.Client.Shutdown(SocketShutdown.Both); } catch (Exception) { }
+		tcp.Close();
 		tcp = null; writer = null; Connected = false;
 		Rooms.Clear(); PlayersOnline = PlayersInRooms = 0;
 		PhotonNetwork.LeaveLocal();
