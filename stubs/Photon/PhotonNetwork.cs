@@ -268,12 +268,12 @@ public static class PhotonNetwork
 		foreach (var v in Views()) if (v.isSceneView && v.viewID == 0) v.viewID = ++n;
 	}
 
-	// OnPhotonSerializeView of the view's observed component, or of each one on its object.
+	// OnPhotonSerializeView of the view's observed component, or of each one on its object (once started).
 	internal static void Serialize(PhotonView view, PhotonStream stream, PhotonPlayer sender)
 	{
 		var info = new PhotonMessageInfo(sender, time, view);
 		var observers = view.observed != null ? new Component[] { view.observed } : view.GetComponents<UnityEngine.MonoBehaviour>();
-		foreach (var c in observers) Messages.Send(c, "OnPhotonSerializeView", stream, info);
+		foreach (var c in observers) if (((UnityEngine.MonoBehaviour)c).started) Messages.Send(c, "OnPhotonSerializeView", stream, info);
 	}
 
 	internal static void RPC(PhotonView view, string method, PhotonTargets target, object[] args)
