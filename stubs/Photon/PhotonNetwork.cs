@@ -93,7 +93,7 @@ public class PhotonView : UnityEngine.MonoBehaviour
 	public int viewID;
 	public int ownerId;
 	public int instantiationId;
-	public Component observed { get; set; }
+	public Component observed;
 	public bool isSceneView { get { return instantiationId == 0; } }
 	public bool isMine { get { return PhotonNetwork.offlineMode || (ownerId == 0 ? PhotonNetwork.isMasterClient : PhotonNetwork.player != null && ownerId == PhotonNetwork.player.ID); } }
 	public PhotonPlayer owner { get { return PhotonPlayer.Find(ownerId); } }
@@ -103,7 +103,7 @@ public class PhotonView : UnityEngine.MonoBehaviour
 		PhotonNetwork.RPC(this, methodName, target, parameters ?? new object[0]);
 	}
 
-	public static PhotonView Find(int viewID) { PhotonNetwork.NumberSceneViews(); return PhotonNetwork.Views().FirstOrDefault(v => v.viewID == viewID); }
+	public static PhotonView Find(int viewID) { return PhotonNetwork.Views().FirstOrDefault(v => v.viewID == viewID); }
 	public override string ToString() { return "View (" + viewID + ") " + gameObject.name; }
 }
 
@@ -261,13 +261,6 @@ public static class PhotonNetwork
 		return go;
 	}
 
-	// Scene views get IDs in the level table's order, the same on every client.
-	internal static void NumberSceneViews()
-	{
-		int n = Views().Where(v => v.isSceneView).Select(v => v.viewID).DefaultIfEmpty(0).Max();
-		foreach (var v in Views()) if (v.isSceneView && v.viewID == 0) v.viewID = ++n;
-	}
-
 	// OnPhotonSerializeView of the view's observed component, or of each one on its object (once started).
 	internal static void Serialize(PhotonView view, PhotonStream stream, PhotonPlayer sender)
 	{
@@ -278,7 +271,6 @@ public static class PhotonNetwork
 
 	internal static void RPC(PhotonView view, string method, PhotonTargets target, object[] args)
 	{
-		if (view.viewID == 0) NumberSceneViews();
 		bool here = target == PhotonTargets.All || target == PhotonTargets.AllBuffered || target == PhotonTargets.AllViaServer
 			|| (target == PhotonTargets.MasterClient && (isMasterClient || offlineMode));
 		if (!offlineMode && inRoom && !(target == PhotonTargets.MasterClient && isMasterClient)) Net.SendRPC(view, method, target, args);
