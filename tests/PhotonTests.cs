@@ -24,10 +24,10 @@ public class PhotonRun : IDisposable
 	// A line of the server's or the other hosts' output.
 	public bool Saw(string text) { lock (lines) return lines.Any(l => l.Contains(text)); }
 
-	// A host that creates the private game (password "secret") and walks in circles in it.
+	// A host (Bob) that creates the private game (password "secret") and walks in circles in it.
 	public Process Create(string game, int max)
 	{
-		return Host("wait 3.5\ncall menu tapUIbutton btnMenuMulti\ncall menu tapUIbutton btnMenuCreateGame\ntype txtNewGameName " + game
+		return Host("wait 3.5\ntype txtPlayerName Bob\ncall menu tapUIbutton btnSaveName\ncall menu tapUIbutton btnMenuMulti\ncall menu tapUIbutton btnMenuCreateGame\ntype txtNewGameName " + game
 			+ "\ntype txtroom_mp " + max + "\nclick btnPrivate\ntype txtroom_ps secret\ncall menu tapUIbutton btnCreateGame\nwait 4\naxis Vertical 1\naxis TurnLeftRight 0.3\nwait 300");
 	}
 
@@ -135,12 +135,14 @@ public class PhotonTests : IClassFixture<PhotonRoom>
 		game.Clean();
 	}
 
-	// J17: the master greets the newcomer and sends it the world; the newcomer starts.
+	// J17: the master greets the newcomer and sends it the world; the newcomer starts and sees the
+	// master's player properties.
 	[Fact]
 	public void MasterGreetsNewcomer()
 	{
 		var game = PhotonRun.JoinRandom();
 		PhotonRun.Until(() => game.Logged("hudLoadingMessage: Loading inventory..."));
+		Assert.Equal("Bob", PhotonPlayer.Find(1).customProperties["nickname"]);
 		game.Clean();
 	}
 
@@ -149,7 +151,7 @@ public class PhotonTests : IClassFixture<PhotonRoom>
 	public void RemoteAvatarFollows()
 	{
 		var game = PhotonRun.JoinRandom();
-		PhotonRun.Until(() => "walk".Equals(GameRun.Member("playerID1", "NetworkPlayerMove", "realAnimLayer1")));
+		PhotonRun.Until(() => GameObject.Find("playerID1") && "walk".Equals(GameRun.Member("playerID1", "NetworkPlayerMove", "realAnimLayer1")));
 		var avatar = GameObject.Find("playerID1").transform;
 		var was = avatar.position;
 		var turned = avatar.rotation;
