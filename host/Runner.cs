@@ -82,6 +82,7 @@ public class Runner
 				case "gui": GUI.StandInClick(rest(1)); break;
 				case "print": Print(parts); break;
 				case "spawn": Spawn(parts[1], parts.Skip(2)); break;
+				case "move": Need(parts[1]).transform.position = new Vector3(F(parts[2]), F(parts[3]), F(parts[4])); break;
 				case "level": Application.LoadLevel(parts[1]); Frame(); break;
 				case "quit": Engine.Quit(); break;
 				default: Engine.Log("host: unknown command: " + line); break;
@@ -118,8 +119,9 @@ public class Runner
 			foreach (var m in Messages.Find(mb.GetType(), method))
 			{
 				var ps = m.GetParameters();
-				if (ps.Length != (arg == null ? 0 : 1)) continue;
-				object[] args = arg == null ? new object[0] : new[] { Arg(ps[0].ParameterType, arg) };
+				var words = arg == null ? new string[0] : ps.Length > 1 ? arg.Split(' ') : new[] { arg };
+				if (ps.Length != words.Length) continue;
+				object[] args = ps.Select((p, i) => Arg(p.ParameterType, words[i])).ToArray();
 				Messages.Send(mb, method, args);
 				return;
 			}
@@ -132,6 +134,9 @@ public class Runner
 		if (t == typeof(float)) return F(s);
 		if (t == typeof(bool)) return bool.Parse(s);
 		if (t == typeof(GameObject)) return Need(s);
+		var v = t == typeof(Vector3) || t == typeof(Quaternion) ? s.Split(',').Select(F).ToArray() : null;
+		if (t == typeof(Vector3)) return new Vector3(v[0], v[1], v[2]);
+		if (t == typeof(Quaternion)) return Quaternion.Euler(v[0], v[1], v[2]);
 		return s;
 	}
 
@@ -168,7 +173,7 @@ public class Runner
 		}
 		var comp = go.GetComponents<Component>().FirstOrDefault(c => c.GetType().Name == parts[2]);
 		if (comp == null) throw new Exception(go.name + " has no " + parts[2]);
-		Engine.Log("> " + go.name + "." + parts[2] + "." + parts[3] + " = " + Show(Member(comp, parts[3])));
+		Engine.Log("> " + go.name + "." + parts[2] + "." + parts[3] + " = " + Show(parts[3].Split('.').Aggregate((object)comp, Member)));
 	}
 
 	public static object Member(object o, string name)
