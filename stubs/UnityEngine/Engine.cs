@@ -176,6 +176,7 @@ namespace StandIn
 			}
 			foreach (var b in Behaviours().ToList()) if (!b.started && !b.destroyed) b.DoStart();
 			if (BeforeUpdate != null) BeforeUpdate();
+			foreach (var b in Behaviours().ToList()) if (!b.started && !b.destroyed) b.DoStart(); // made by network messages: started before physics, as in Unity
 			foreach (var b in Behaviours().ToList()) if (b.started && !b.destroyed && b.IsLive) Messages.Send(b, "FixedUpdate");
 			Physics.Step();
 			foreach (var b in Behaviours().ToList()) if (b.started && !b.destroyed && b.IsLive) Messages.Send(b, "Update");
