@@ -1,6 +1,7 @@
 // Stand-in for the Photon PUN client (PhotonNetwork, Photon.MonoBehaviour, PhotonView, PhotonPlayer,
 // PhotonStream, RoomInfo, RoomOptions, [RPC] ...; Photon can't be had here). Offline mode runs in the
-// process; callbacks go to every active MonoBehaviour by name, private methods included, as PUN does.
+// process; online goes through Net.cs to the server stand-in. Callbacks go to every active
+// MonoBehaviour by name, private methods included, as PUN does.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -258,6 +259,14 @@ public static class PhotonNetwork
 		var info = new PhotonMessageInfo(PhotonPlayer.Find(owner), time, go.GetComponent<PhotonView>());
 		foreach (var mb in go.GetComponents<UnityEngine.MonoBehaviour>()) Messages.Send(mb, "OnPhotonInstantiate", info);
 		return go;
+	}
+
+	// OnPhotonSerializeView of the view's observed component, or of each one on its object (once started).
+	internal static void Serialize(PhotonView view, PhotonStream stream, PhotonPlayer sender)
+	{
+		var info = new PhotonMessageInfo(sender, time, view);
+		var observers = view.observed != null ? new Component[] { view.observed } : view.GetComponents<UnityEngine.MonoBehaviour>();
+		foreach (var c in observers) if (((UnityEngine.MonoBehaviour)c).started) Messages.Send(c, "OnPhotonSerializeView", stream, info);
 	}
 
 	internal static void RPC(PhotonView view, string method, PhotonTargets target, object[] args)
