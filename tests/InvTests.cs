@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -92,6 +93,29 @@ public class InvTests
 		InvManager.instance.dropAll();
 		Assert.All(Slots(), s => Assert.Equal("", s));
 		Assert.Equal(29 + 16, Object.FindObjectsOfType<ItemProps>().Count(i => i.gameObject.activeSelf));
+		game.Clean();
+	}
+
+	// J17 and J29 between two hosts: the newcomer starts once the master has sent the items; what it
+	// wears and takes is seen by the master; when it leaves, the items it took lie in the world again.
+	[Fact]
+	public void NewcomerGetsItemsAndLeaversItemsAreFreed()
+	{
+		using var run = new PhotonRun();
+		var game = PhotonRun.Menu().Run("call menu tapUIbutton btnMenuMulti\ncall menu tapUIbutton btnMenuCreateGame\ncall menu tapUIbutton btnCreateGame");
+		PhotonRun.Until(() => Application.loadedLevelName == "main" && GameManager.instance.state == "playing");
+		var second = run.Host("wait 4\ncall menu tapUIbutton btnMenuMulti\ncall menu tapUIbutton btnJoinRandom\nwait 8\ntap ShopBtn\ntap shopClothingBtn\n"
+			+ "tap getBtn\ntap shopFoodMedsBtn\ntap getBtn\ntap closeShopBtn\ntap InventoryBtn\ntap btnSlot1\ntap btnUse\ntap btnSlot2\ntap btnDrop\n"
+			+ "tap closeInventoryBtn\nwait 1\ntap foodmeds-beans:*\nwait 3\nquit");
+		var items = (Dictionary<string, ItemClass>)GameRun.Member("InvManager", "InvManager", "items");
+		PhotonRun.Until(() => Object.FindObjectsOfType<NetworkPlayerMove>().Any(p => p.photonView.ownerId == 2
+			&& p.transform.Find("playerModel/head-cap").GetComponent<Renderer>().enabled));
+		PhotonRun.Until(() => items.Values.Any(i => i.ownerID == 2 && !i.itemGO.activeSelf));
+		var taken = items.Values.First(i => i.ownerID == 2);
+		Assert.StartsWith("foodmeds-beans:", taken.itemName);
+		PhotonRun.Until(() => second.HasExited && taken.ownerID == -1);
+		Assert.True(taken.itemGO.activeSelf && Vector3.Distance(taken.itemGO.transform.position, new Vector3(10, 1, 20)) < 16);
+		Assert.True(run.Saw("got the inventory from the master, items=29"));
 		game.Clean();
 	}
 }
