@@ -142,7 +142,26 @@ public class PhotonTests : IClassFixture<PhotonRoom>
 	{
 		var game = PhotonRun.JoinRandom();
 		PhotonRun.Until(() => game.Logged("hudLoadingMessage: Loading inventory..."));
+		PhotonRun.Until(() => GameManager.instance.state == "playing");
 		Assert.Equal("Bob", PhotonPlayer.Find(1).customProperties["nickname"]);
+		game.Clean();
+	}
+
+	// RPC targets: All runs here and on the others, Others only there, MasterClient on the master.
+	[Fact]
+	public void RpcTargets()
+	{
+		var game = PhotonRun.JoinRandom();
+		PhotonRun.Until(() => GameManager.instance.state == "playing");
+		new Runner(false).Wait(2.5f);
+		game.Run("tap ChatBtn\ntype txtMyChat to all\ntap BtnSend");
+		var chat = GameRun.Comp<PhotonView>("ChatMan");
+		chat.RPC("rpc_sendchat", PhotonTargets.Others, "A", "to others");
+		chat.RPC("rpc_sendchat", PhotonTargets.MasterClient, "A", "to master");
+		PhotonRun.Until(() => room.Saw("txtChat: to master"));
+		Assert.True(room.Saw("txtChat: to all") && room.Saw("txtChat: to others"));
+		Assert.True(game.Logged("txtChat: to all"));
+		Assert.False(game.Logged("txtChat: to others") || game.Logged("txtChat: to master"));
 		game.Clean();
 	}
 
@@ -192,6 +211,25 @@ public class PhotonRoomTests : IDisposable
 		Assert.Equal("Bravo! 1 16", room.name + " " + room.playerCount + " " + room.maxPlayers);
 		Assert.Equal("16 1 2 0 PW 0", string.Join(" ", "mp pp sv pv ps td".Split(' ').Select(k => room.customProperties[k])));
 		Assert.Equal(Singleton<pubs>.Instance.room_sd, room.customProperties["sd"]);
+		game.Clean();
+	}
+
+	// J19: the master pings every 3 s; when its pings stop, the others show "not responding" after
+	// 7 s; when it leaves, the lowest ID left becomes master and pings.
+	[Fact]
+	public void MasterWatchdogAndSwitch()
+	{
+		var master = run.Create("Echo", 4);
+		var game = PhotonRun.Menu();
+		PhotonRun.Until(() => PhotonNetwork.countOfRooms == 1);
+		game.Run("call menu tapUIbutton btnMenuMulti\ncall menu tapUIbutton btnJoinRandom");
+		PhotonRun.Until(() => game.Logged("got ping from master"));
+		Process.Start("kill", "-STOP " + master.Id).WaitForExit();
+		PhotonRun.Until(() => game.Logged("WARNING: PlayerID2 got no ping from master!!!"));
+		Assert.True(MenuTests.Shown("hudimageNotResponding"));
+		master.Kill();
+		PhotonRun.Until(() => PhotonNetwork.isMasterClient && !MenuTests.Shown("hudimageNotResponding"));
+		Assert.Equal(2, MasterManager.instance.masterID);
 		game.Clean();
 	}
 
