@@ -20,6 +20,8 @@ public static partial class Levels
 			.With<Scrollbar>(s => s.onValueChanged.AddListener(s.GetComponent<InputAxisScrollbar>().HandleInput));
 		Obj("area", typeof(BoxCollider), typeof(zombieAreaTrigger)).With<BoxCollider>(b => { b.isTrigger = true; b.size = new Vector3(4, 4, 4); });
 		Obj("ZombieManager", typeof(PhotonView), typeof(ZombieManager)).With<ZombieManager>(z => z.zombieTextures = new Texture[3]);
+		// A networked zombie: its PhotonView has a scene view ID, the same on every client.
+		Obj("tzn", typeof(PhotonView), typeof(testzNetwork)).With<PhotonView>(v => v.viewID = 1);
 		Obj("ragdoll", typeof(SkinnedMeshRenderer), typeof(ZombieRD)).At(0, 0, -20).With<ZombieRD>(z => z.skinMesh = z.GetComponent<SkinnedMeshRenderer>());
 		// A zombie, a wall on its way and the player it chases.
 		Obj("ground", typeof(BoxCollider)).Layer("terrain").At(50, -0.5f, 0).With<BoxCollider>(b => b.size = new Vector3(100, 1, 100));

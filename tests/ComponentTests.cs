@@ -154,7 +154,7 @@ public class ComponentTests
 	[Fact]
 	public void ZombieStateSyncsFromTheMaster()
 	{
-		var game = Components("spawn tzn PhotonView testzNetwork\nwait 0.1\ncall tzn activate\ncall tzn setState dead\nwait 5.2");
+		var game = Components("call tzn activate\ncall tzn setState dead\nwait 5.2");
 		Assert.True(game.Logged("RPC zombie.rpc_setstate state =dead"));
 		Assert.Equal("dead", GameRun.Member("tzn", "testzNetwork", "state"));
 		PhotonNetwork.offlineMode = true;
@@ -175,6 +175,25 @@ public class ComponentTests
 		Assert.Equal(Time.time, timeSinceStart.SinceTime);
 		game.Run("mouse 0 0 down\nwait 0.1");
 		Assert.Equal("testmenu", Application.loadedLevelName);
+		game.Clean();
+	}
+}
+
+public class ComponentPhotonTests : System.IDisposable
+{
+	readonly PhotonRun run = new PhotonRun();
+	public void Dispose() { run.Dispose(); }
+
+	// testzNetwork in a game of two: the master's zombie sends the other its position and its state.
+	[Fact]
+	public void ZombieSyncsFromTheMasterHost()
+	{
+		run.Host("wait 3.5\ncall menu tapUIbutton btnMenuMulti\ncall menu tapUIbutton btnMenuCreateGame\ncall menu tapUIbutton btnCreateGame\nwait 3\n"
+			+ "level components\nmove tzn 5 0 7\nwait 8\ncall tzn activate\nwait 1\ncall tzn setState dead\nwait 300");
+		PhotonRun.Wait(() => run.Saw("created room"));
+		var game = PhotonRun.JoinRandom().Run("level components");
+		PhotonRun.Until(() => "dead".Equals(GameRun.Member("tzn", "testzNetwork", "state")));
+		Assert.Equal(new Vector3(5, 0, 7), GameObject.Find("tzn").transform.position);
 		game.Clean();
 	}
 }
