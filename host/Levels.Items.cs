@@ -1,6 +1,7 @@
 // The items of the "main" level: one prefab an item group (ItemProps, a box on layer "inventory", guns
-// with their firepoint), which InvManager places at the spawnInventory points, and the inventory
-// screen: 16 backpack slots, the body slots and the use and drop buttons.
+// with their firepoint, melee weapons a blade with meleeTrigger), which InvManager places at the
+// spawnInventory points, and the inventory screen: 16 backpack slots, the body slots and the use and
+// drop buttons.
 using System;
 using StandIn;
 using UnityEngine;
@@ -31,6 +32,7 @@ public static partial class Levels
 			props.itemType = f.Length > 3 ? f[3] : f[0].StartsWith("hand-gun") ? "gun" : f[0].StartsWith("hand") ? "melee" : "clothes";
 			props.healthIncrease = f.Length > 4 ? int.Parse(f[4]) : 0;
 			if (props.itemType == "gun") props.firepoint = Child(go, "firepoint").At(0, 0, 0.6f).transform;
+			if (props.itemType == "melee") go.With<meleeTrigger>(m => go.GetComponent<BoxCollider>().size = new Vector3(0.1f, 0.1f, 0.6f));
 			Engine.MakePrefab(go);
 			return go;
 		});

@@ -285,7 +285,8 @@ public class InvManager : Photon.MonoBehaviour {
 		go.transform.parent = bone;
 		go.transform.localPosition = Vector3.zero;
 		go.transform.localRotation = Quaternion.identity;
-		go.GetComponent<Collider>().enabled = false;
+		go.GetComponent<Collider>().isTrigger = true; // a held melee weapon hits through its meleeTrigger
+		go.GetComponent<Collider>().enabled = go.GetComponent<meleeTrigger>() != null;
 		return go;
 	}
 

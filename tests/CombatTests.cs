@@ -3,12 +3,16 @@ using StandIn;
 using UnityEngine;
 using Xunit;
 
-// J23-J28 in a solo game, the player at (0,0,20), 40 m from the ztown zombies' centre.
+// J23-J28 in a solo game, the player at (-5,0,20), 40 m from the ztown zombies' centre, beside the
+// items' spawn box (x 0..20, z 10..30): an item in the way takes a shot or a punch's turn.
 public class CombatTests
 {
-	static GameRun Solo()
+	// A solo game; the hand slot saved from the last game (e.g. "hand-machete:t") is held again.
+	static GameRun Solo(string hand = "")
 	{
-		var game = new GameRun().Run("wait 4\ncall menu tapUIbutton btnSolo\nwait 3\nmove playerID1 0 0 20\nwait 5");
+		var game = new GameRun();
+		aa.instance.ppinvHand = hand;
+		game.Run("wait 4\ncall menu tapUIbutton btnSolo\nwait 3\nmove playerID1 -5 0 20\nwait 5");
 		Player.rotation = Quaternion.identity;
 		return game;
 	}
@@ -33,21 +37,11 @@ public class CombatTests
 		t.position = new Vector3(p.x, 0, p.z);
 	}
 
-	// A gun in hand through LocalPlayerMove.setHoldItem, with the hand item InvManager would hold.
-	static void HoldGun()
-	{
-		var gun = new GameObject("hand-gunak47", typeof(ItemProps));
-		gun.GetComponent<ItemProps>().firepoint = gun.transform;
-		InvManager.instance.currentHandItem = gun;
-		Player.GetComponent<LocalPlayerMove>().setHoldItem("hand-gunak47", "hand-gunak47", "gun");
-	}
-
 	// J23: a shot costs one round (saved), hits a zombie, puts debris on a prop; at 0, "noammo".
 	[Fact]
 	public void GunShotsHitByLayerAndUseAmmo()
 	{
-		var game = Solo();
-		HoldGun();
+		var game = Solo("hand-gunak47:t");
 		var z = Zombie("Male0");
 		Aim(game, z.transform);
 		game.Run("tap FireGun");
@@ -74,12 +68,7 @@ public class CombatTests
 	[InlineData("hand-crowbar", 250)]
 	public void MeleeSwingHitsZombieByWeapon(string weapon, int damage)
 	{
-		var game = Solo();
-		var w = new GameObject(weapon, typeof(BoxCollider), typeof(meleeTrigger));
-		w.GetComponent<BoxCollider>().isTrigger = true;
-		w.GetComponent<BoxCollider>().size = Vector3.one * 0.3f;
-		w.transform.SetParent(Player.GetComponent<NetworkPlayerMove>().weaponBone.transform, false);
-		Player.GetComponent<LocalPlayerMove>().setHoldItem(weapon, weapon, "melee");
+		var game = Solo(weapon + ":t");
 		var z = Face("Male0", 1.15f);
 		game.Run("tap FireMelee\nwait 1");
 		Assert.Equal(1000 - damage, z.health);
@@ -175,7 +164,7 @@ public class CombatTests
 	[Fact]
 	public void ZombiesChaseDieAndRespawn()
 	{
-		var game = Solo();
+		var game = Solo("hand-gunak47:t");
 		var z = Zombie("Male0");
 		var nav = z.GetComponent<zombieNav>();
 		var was = z.transform.position;
@@ -185,7 +174,6 @@ public class CombatTests
 		z.transform.position = Player.position + Player.forward * 8;
 		game.Run("wait 0.1");
 		Assert.Equal("chaseplayer", nav.state);
-		HoldGun();
 		int kills = aa.instance.ppzkills, coins = aa.instance.ppzcoins;
 		Aim(game, z.transform);
 		game.Run("tap FireGun\nwait 0.2\ntap FireGun");
