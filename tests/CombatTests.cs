@@ -205,3 +205,66 @@ public class CombatTests
 		game.Clean();
 	}
 }
+
+public class CombatPhotonTests : System.IDisposable
+{
+	readonly PhotonRun run = new PhotonRun();
+	public void Dispose() { run.Dispose(); }
+
+	// Bob makes a game (PvP on) and stands at (-60,0,-60); this player, a gun in hand, joins it.
+	GameRun Join()
+	{
+		run.Host("wait 3.5\ntype txtPlayerName Bob\ncall menu tapUIbutton btnSaveName\ncall menu tapUIbutton btnMenuMulti\ncall menu tapUIbutton btnMenuCreateGame\n"
+			+ "call menu tapUIbutton btnCreateGame\nwait 4\nmove playerID1 -60 0 -60\nwait 300");
+		PhotonRun.Wait(() => run.Saw("created room"));
+		var game = PhotonRun.Menu();
+		aa.instance.ppinvHand = "hand-gunak47:t";
+		game.Run("type txtPlayerName Alice\ncall menu tapUIbutton btnSaveName\ncall menu tapUIbutton btnMenuMulti\ncall menu tapUIbutton btnJoinRandom");
+		PhotonRun.Until(() => PhotonNetwork.inRoom && GameManager.instance.state == "playing" && GameObject.Find("playerID1")
+			&& hud.instance.BtnFire_gun.activeInHierarchy);
+		return game;
+	}
+
+	// This player steps so that the screen centre's ray, a little down, meets t 1 m high, and shoots twice.
+	static void ShootTwice(GameRun game, Transform t)
+	{
+		var me = GameManager.instance.player.transform;
+		me.position = t.position - Vector3.forward * 6;
+		me.rotation = Quaternion.identity;
+		game.Run("axis LookUpDown -1\nwait 0.04\naxis LookUpDown 0\nwait 0.02");
+		var ray = GameManager.instance.cameraMain.ViewportPointToRay(new Vector3(0.5f, 0.5f, 0));
+		var p = ray.GetPoint((ray.origin.y - 1) / -ray.direction.y);
+		me.position += new Vector3(t.position.x - p.x, 0, t.position.z - p.z);
+		game.Run("wait 0.02\ntap FireGun\nwait 0.2\ntap FireGun");
+	}
+
+	// J23, J27 online: two gunshots kill Bob, "KILLED BY Alice" on his die screen; this player is
+	// credited with the kill, "You killed Bob".
+	[Fact]
+	public void ShotPlayerDiesAndKillerIsCredited()
+	{
+		var game = Join();
+		var bob = GameObject.Find("playerID1").transform;
+		PhotonRun.Until(() => Vector3.Distance(bob.position, new Vector3(-60, 0, -60)) < 0.5f);
+		int kills = aa.instance.pppkills;
+		ShootTwice(game, bob);
+		PhotonRun.Until(() => game.Logged("[text] alertMessage: You killed Bob"));
+		Assert.Equal(kills + 1, aa.instance.pppkills);
+		PhotonRun.Wait(() => run.Saw("[text] dieMessage: KILLED BY Alice"));
+		game.Clean();
+	}
+
+	// J28 online: the master's zombies walk here too; this player's shots go to the master, whose
+	// kill puts the zombie down here with its ragdoll.
+	[Fact]
+	public void ZombieKilledThroughTheMaster()
+	{
+		var game = Join();
+		var nav = GameRun.Comp<zombieNav>("zombieztownMale0");
+		PhotonRun.Until(() => nav.state == "walk");
+		ShootTwice(game, nav.transform);
+		PhotonRun.Until(() => nav.state == "dead");
+		Assert.Single(GameObject.FindGameObjectsWithTag("zombieRDmale"), rd => rd.activeSelf);
+		game.Clean();
+	}
+}
