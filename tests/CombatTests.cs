@@ -225,21 +225,31 @@ public class CombatPhotonTests : System.IDisposable
 		return game;
 	}
 
-	// This player steps so that the screen centre's ray, a little down, meets t 1 m high, and shoots twice.
+	// This player looks a little down and, before each of two shots, steps until the screen centre's
+	// ray meets t 1 m high (the camera follows him with a lag; t may walk).
 	static void ShootTwice(GameRun game, Transform t)
 	{
 		var me = GameManager.instance.player.transform;
 		me.position = t.position - Vector3.forward * 6;
 		me.rotation = Quaternion.identity;
 		game.Run("axis LookUpDown -1\nwait 0.04\naxis LookUpDown 0\nwait 0.02");
-		var ray = GameManager.instance.cameraMain.ViewportPointToRay(new Vector3(0.5f, 0.5f, 0));
-		var p = ray.GetPoint((ray.origin.y - 1) / -ray.direction.y);
-		me.position += new Vector3(t.position.x - p.x, 0, t.position.z - p.z);
-		game.Run("wait 0.02\ntap FireGun\nwait 0.2\ntap FireGun");
+		for (int shot = 0; shot < 2; shot++)
+		{
+			for (int i = 0; i < 20; i++)
+			{
+				var ray = GameManager.instance.cameraMain.ViewportPointToRay(new Vector3(0.5f, 0.5f, 0));
+				var p = ray.GetPoint((ray.origin.y - 1) / -ray.direction.y);
+				var step = new Vector3(t.position.x - p.x, 0, t.position.z - p.z);
+				if (step.magnitude < 0.3f) break;
+				me.position += step;
+				game.Run("wait 0.2");
+			}
+			game.Run("tap FireGun\nwait 0.2");
+		}
 	}
 
 	// J23, J27 online: two gunshots kill Bob, "KILLED BY Alice" on his die screen; this player is
-	// credited with the kill, "You killed Bob".
+	// credited with the kill, "You killed Bob", and sees his ragdoll.
 	[Fact]
 	public void ShotPlayerDiesAndKillerIsCredited()
 	{
@@ -250,18 +260,23 @@ public class CombatPhotonTests : System.IDisposable
 		ShootTwice(game, bob);
 		PhotonRun.Until(() => game.Logged("[text] alertMessage: You killed Bob"));
 		Assert.Equal(kills + 1, aa.instance.pppkills);
+		PhotonRun.Until(() => GameObject.Find("deadplayer1"));
+		Assert.Equal("deadplayer", GameObject.Find("deadplayer1").tag);
 		PhotonRun.Wait(() => run.Saw("[text] dieMessage: KILLED BY Alice"));
 		game.Clean();
 	}
 
 	// J28 online: the master's zombies walk here too; this player's shots go to the master, whose
-	// kill puts the zombie down here with its ragdoll.
+	// kill puts the zombie down here with its ragdoll. Only Male0 stops a shot here (the others may
+	// chase this player into the line of fire).
 	[Fact]
 	public void ZombieKilledThroughTheMaster()
 	{
 		var game = Join();
 		var nav = GameRun.Comp<zombieNav>("zombieztownMale0");
 		PhotonRun.Until(() => nav.state == "walk");
+		foreach (var z in GameRun.Comp<ZombieManager>("ZombieManager").zombies)
+			if (z != nav.gameObject) z.GetComponent<Collider>().enabled = false;
 		ShootTwice(game, nav.transform);
 		PhotonRun.Until(() => nav.state == "dead");
 		Assert.Single(GameObject.FindGameObjectsWithTag("zombieRDmale"), rd => rd.activeSelf);
