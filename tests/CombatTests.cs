@@ -266,18 +266,17 @@ public class CombatPhotonTests : System.IDisposable
 		game.Clean();
 	}
 
-	// J28 online: the master's zombies walk here too; this player's shots go to the master, whose
-	// kill puts the zombie down here with its ragdoll. Only Male0 stops a shot here (the others may
-	// chase this player into the line of fire).
+	// J28 online: the master's zombies walk here too; this player's two gunshot hits (as fireGun hands
+	// a ray's hit to DamageMan) go to the master, whose kill puts the zombie down here with its ragdoll.
 	[Fact]
 	public void ZombieKilledThroughTheMaster()
 	{
 		var game = Join();
 		var nav = GameRun.Comp<zombieNav>("zombieztownMale0");
 		PhotonRun.Until(() => nav.state == "walk");
-		foreach (var z in GameRun.Comp<ZombieManager>("ZombieManager").zombies)
-			if (z != nav.gameObject) z.GetComponent<Collider>().enabled = false;
-		ShootTwice(game, nav.transform);
+		for (int i = 0; i < 2; i++)
+			DamageMan.instance.hit("gun", "hand-gunak47", 550, nav.transform.position, PhotonNetwork.player.ID, "player", nav.gameObject, nav.transform.position, Vector3.back, 0);
+		Assert.Equal("walk", nav.state);
 		PhotonRun.Until(() => nav.state == "dead");
 		Assert.Single(GameObject.FindGameObjectsWithTag("zombieRDmale"), rd => rd.activeSelf);
 		game.Clean();
