@@ -32,7 +32,7 @@ public static partial class Levels
 			props.itemType = f.Length > 3 ? f[3] : f[0].StartsWith("hand-gun") ? "gun" : f[0].StartsWith("hand") ? "melee" : "clothes";
 			props.healthIncrease = f.Length > 4 ? int.Parse(f[4]) : 0;
 			if (props.itemType == "gun") props.firepoint = Child(go, "firepoint").At(0, 0, 0.6f).transform;
-			if (props.itemType == "melee") go.With<meleeTrigger>(m => go.GetComponent<BoxCollider>().size = new Vector3(0.1f, 0.1f, 0.6f));
+			if (props.itemType == "melee") go.With<meleeTrigger>(m => m.GetComponent<BoxCollider>().size = new Vector3(0.1f, 0.1f, 0.6f));
 			Engine.MakePrefab(go);
 			return go;
 		});

@@ -83,8 +83,9 @@ public class Runner
 				case "print": Print(parts); break;
 				case "spawn": Spawn(parts[1], parts.Skip(2)); break;
 				case "move":
-					Need(parts[1]).transform.position = new Vector3(F(parts[2]), F(parts[3]), F(parts[4]));
-					if (parts.Length > 5) Need(parts[1]).transform.eulerAngles = new Vector3(0, F(parts[5]), 0);
+					var moved = Need(parts[1]).transform;
+					moved.position = new Vector3(F(parts[2]), F(parts[3]), F(parts[4]));
+					if (parts.Length > 5) moved.eulerAngles = new Vector3(0, F(parts[5]), 0);
 					break;
 				case "level": Application.LoadLevel(parts[1]); Frame(); break;
 				case "quit": Engine.Quit(); break;

@@ -107,30 +107,27 @@ public class CarTests
 	}
 }
 
-public class CarPhotonTests : System.IDisposable
+public class CarPhotonTests : PhotonRun
 {
-	readonly PhotonRun run = new PhotonRun();
-	public void Dispose() { run.Dispose(); }
-
 	// J31 online: this player makes a game; the other joins and drives car0 in circles, its seat
 	// given by this master. This player gets in too: the master counts the remote driver in the seat
 	// and gives the passenger seat, and the car carries this player along as the driver drives.
 	[Fact]
 	public void PassengerRidesWithRemoteDriver()
 	{
-		var game = PhotonRun.Menu().Run("call menu tapUIbutton btnMenuMulti\ncall menu tapUIbutton btnMenuCreateGame\ncall menu tapUIbutton btnCreateGame");
-		PhotonRun.Until(() => PhotonNetwork.inRoom && GameManager.instance.state == "playing");
-		run.Host("wait 4\ncall menu tapUIbutton btnMenuMulti\ncall menu tapUIbutton btnJoinRandom\nwait 12\n"
+		var game = Menu().Run("call menu tapUIbutton btnMenuMulti\ncall menu tapUIbutton btnMenuCreateGame\ncall menu tapUIbutton btnCreateGame");
+		Until(() => PhotonNetwork.inRoom && GameManager.instance.state == "playing");
+		Host("wait 4\ncall menu tapUIbutton btnMenuMulti\ncall menu tapUIbutton btnJoinRandom\nwait 12\n"
 			+ "call GameManager enterTriggerVehicle car0\ntap VehicleBtn\naxis Vertical 1\naxis Horizontal 0.3\nwait 300");
 		var car = GameObject.Find("car0").transform;
-		PhotonRun.Until(() => GameObject.Find("playerID2"));
-		PhotonRun.Until(() => GameObject.Find("playerID2").transform.parent == car.Find("driverSeat"));
+		Until(() => GameObject.Find("playerID2"));
+		Until(() => GameObject.Find("playerID2").transform.parent == car.Find("driverSeat"));
 		game.Run("call GameManager enterTriggerVehicle car0\ntap VehicleBtn");
-		PhotonRun.Until(() => GameManager.instance.incar);
+		Until(() => GameManager.instance.incar);
 		Assert.Equal("passenger", GameManager.instance.currentDriveState);
 		Assert.Equal(car.Find("passengerSeat"), GameObject.Find("playerID1").transform.parent);
 		var was = car.position;
-		PhotonRun.Until(() => Vector3.Distance(was, car.position) > 10);
+		Until(() => Vector3.Distance(was, car.position) > 10);
 		game.Clean();
 	}
 }

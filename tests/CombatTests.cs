@@ -206,21 +206,18 @@ public class CombatTests
 	}
 }
 
-public class CombatPhotonTests : System.IDisposable
+public class CombatPhotonTests : PhotonRun
 {
-	readonly PhotonRun run = new PhotonRun();
-	public void Dispose() { run.Dispose(); }
-
 	// Bob makes a game (PvP on) and stands at (-60,0,-60); this player, a gun in hand, joins it.
 	GameRun Join()
 	{
-		run.Host("wait 3.5\ntype txtPlayerName Bob\ncall menu tapUIbutton btnSaveName\ncall menu tapUIbutton btnMenuMulti\ncall menu tapUIbutton btnMenuCreateGame\n"
+		Host("wait 3.5\ntype txtPlayerName Bob\ncall menu tapUIbutton btnSaveName\ncall menu tapUIbutton btnMenuMulti\ncall menu tapUIbutton btnMenuCreateGame\n"
 			+ "call menu tapUIbutton btnCreateGame\nwait 4\nmove playerID1 -60 0 -60\nwait 300");
-		PhotonRun.Wait(() => run.Saw("created room"));
-		var game = PhotonRun.Menu();
+		Wait(() => Saw("created room"));
+		var game = Menu();
 		aa.instance.ppinvHand = "hand-gunak47:t";
 		game.Run("type txtPlayerName Alice\ncall menu tapUIbutton btnSaveName\ncall menu tapUIbutton btnMenuMulti\ncall menu tapUIbutton btnJoinRandom");
-		PhotonRun.Until(() => PhotonNetwork.inRoom && GameManager.instance.state == "playing" && GameObject.Find("playerID1")
+		Until(() => PhotonNetwork.inRoom && GameManager.instance.state == "playing" && GameObject.Find("playerID1")
 			&& hud.instance.BtnFire_gun.activeInHierarchy);
 		return game;
 	}
@@ -255,14 +252,14 @@ public class CombatPhotonTests : System.IDisposable
 	{
 		var game = Join();
 		var bob = GameObject.Find("playerID1").transform;
-		PhotonRun.Until(() => Vector3.Distance(bob.position, new Vector3(-60, 0, -60)) < 0.5f);
+		Until(() => Vector3.Distance(bob.position, new Vector3(-60, 0, -60)) < 0.5f);
 		int kills = aa.instance.pppkills;
 		ShootTwice(game, bob);
-		PhotonRun.Until(() => game.Logged("[text] alertMessage: You killed Bob"));
+		Until(() => game.Logged("[text] alertMessage: You killed Bob"));
 		Assert.Equal(kills + 1, aa.instance.pppkills);
-		PhotonRun.Until(() => GameObject.Find("deadplayer1"));
+		Until(() => GameObject.Find("deadplayer1"));
 		Assert.Equal("deadplayer", GameObject.Find("deadplayer1").tag);
-		PhotonRun.Wait(() => run.Saw("[text] dieMessage: KILLED BY Alice"));
+		Wait(() => Saw("[text] dieMessage: KILLED BY Alice"));
 		game.Clean();
 	}
 
@@ -273,11 +270,11 @@ public class CombatPhotonTests : System.IDisposable
 	{
 		var game = Join();
 		var nav = GameRun.Comp<zombieNav>("zombieztownMale0");
-		PhotonRun.Until(() => nav.state == "walk");
+		Until(() => nav.state == "walk");
 		for (int i = 0; i < 2; i++)
 			DamageMan.instance.hit("gun", "hand-gunak47", 550, nav.transform.position, PhotonNetwork.player.ID, "player", nav.gameObject, nav.transform.position, Vector3.back, 0);
 		Assert.Equal("walk", nav.state);
-		PhotonRun.Until(() => nav.state == "dead");
+		Until(() => nav.state == "dead");
 		Assert.Single(GameObject.FindGameObjectsWithTag("zombieRDmale"), rd => rd.activeSelf);
 		game.Clean();
 	}

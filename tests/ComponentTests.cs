@@ -179,20 +179,17 @@ public class ComponentTests
 	}
 }
 
-public class ComponentPhotonTests : System.IDisposable
+public class ComponentPhotonTests : PhotonRun
 {
-	readonly PhotonRun run = new PhotonRun();
-	public void Dispose() { run.Dispose(); }
-
 	// testzNetwork in a game of two: the master's zombie sends the other its position and its state.
 	[Fact]
 	public void ZombieSyncsFromTheMasterHost()
 	{
-		run.Host("wait 3.5\ncall menu tapUIbutton btnMenuMulti\ncall menu tapUIbutton btnMenuCreateGame\ncall menu tapUIbutton btnCreateGame\nwait 3\n"
+		Host("wait 3.5\ncall menu tapUIbutton btnMenuMulti\ncall menu tapUIbutton btnMenuCreateGame\ncall menu tapUIbutton btnCreateGame\nwait 3\n"
 			+ "level components\nmove tzn 5 0 7\nwait 8\ncall tzn activate\nwait 1\ncall tzn setState dead\nwait 300");
-		PhotonRun.Wait(() => run.Saw("created room"));
-		var game = PhotonRun.JoinRandom().Run("level components");
-		PhotonRun.Until(() => "dead".Equals(GameRun.Member("tzn", "testzNetwork", "state")));
+		Wait(() => Saw("created room"));
+		var game = JoinRandom().Run("level components");
+		Until(() => "dead".Equals(GameRun.Member("tzn", "testzNetwork", "state")));
 		Assert.Equal(new Vector3(5, 0, 7), GameObject.Find("tzn").transform.position);
 		game.Clean();
 	}

@@ -10,7 +10,8 @@ using UnityEngine.UI;
 using Xunit;
 
 // The Photon server stand-in, started here on a free port; other players are host processes in
-// real time. This process's game runs to the menu at full speed, then in real time.
+// real time. This process's game runs to the menu at full speed, then in real time. A test class
+// that is a PhotonRun gets a server of its own for each test.
 public class PhotonRun : IDisposable
 {
 	public readonly GameServer.PhotonServer Server = new GameServer.PhotonServer(0);
@@ -180,21 +181,18 @@ public class PhotonTests : IClassFixture<PhotonRoom>
 	}
 }
 
-public class PhotonRoomTests : IDisposable
+public class PhotonRoomTests : PhotonRun
 {
-	readonly PhotonRun run = new PhotonRun();
-	public void Dispose() { run.Dispose(); }
-
 	// J06 (network part): from the lobby, btnSolo disconnects, and the game makes an offline room
 	// of one with this player as master.
 	[Fact]
 	public void SoloLeavesLobbyForOfflineRoom()
 	{
-		var game = PhotonRun.Menu().Run("call menu tapUIbutton btnSolo\nwait 3");
+		var game = Menu().Run("call menu tapUIbutton btnSolo\nwait 3");
 		Assert.True(game.Logged("menu.OnDisconnectedFromPhoton") && GameObject.Find("playerID1") != null);
 		Assert.True(PhotonNetwork.offlineMode && PhotonNetwork.inRoom && PhotonNetwork.isMasterClient);
 		Assert.Equal(1, PhotonNetwork.player.ID);
-		Assert.False(run.Saw("room"));
+		Assert.False(Saw("room"));
 		game.Clean();
 	}
 
@@ -203,9 +201,9 @@ public class PhotonRoomTests : IDisposable
 	[Fact]
 	public void CreateGameMakesRoomWithLobbyProperties()
 	{
-		var game = PhotonRun.Menu().Run("call menu tapUIbutton btnMenuMulti\ncall menu tapUIbutton btnMenuCreateGame\ntype txtNewGameName Bravo!\n"
+		var game = Menu().Run("call menu tapUIbutton btnMenuMulti\ncall menu tapUIbutton btnMenuCreateGame\ntype txtNewGameName Bravo!\n"
 			+ "type txtroom_mp 40\nclick btnPrivate\nclick btnServerEUROPE\ntype txtroom_ps pw\ncall menu tapUIbutton btnCreateGame");
-		PhotonRun.Until(() => PhotonNetwork.inRoom && PhotonNetwork.GetRoomList().Length == 1);
+		Until(() => PhotonNetwork.inRoom && PhotonNetwork.GetRoomList().Length == 1);
 		Assert.True(PhotonNetwork.room.name == "Bravo!" && PhotonNetwork.isMasterClient);
 		var room = PhotonNetwork.GetRoomList()[0];
 		Assert.Equal("Bravo! 1 16", room.name + " " + room.playerCount + " " + room.maxPlayers);
@@ -219,16 +217,16 @@ public class PhotonRoomTests : IDisposable
 	[Fact]
 	public void MasterWatchdogAndSwitch()
 	{
-		var master = run.Create("Echo", 4);
-		var game = PhotonRun.Menu();
-		PhotonRun.Until(() => PhotonNetwork.countOfRooms == 1);
+		var master = Create("Echo", 4);
+		var game = Menu();
+		Until(() => PhotonNetwork.countOfRooms == 1);
 		game.Run("call menu tapUIbutton btnMenuMulti\ncall menu tapUIbutton btnJoinRandom");
-		PhotonRun.Until(() => game.Logged("got ping from master"));
+		Until(() => game.Logged("got ping from master"));
 		Process.Start("kill", "-STOP " + master.Id).WaitForExit();
-		PhotonRun.Until(() => game.Logged("WARNING: PlayerID2 got no ping from master!!!"));
+		Until(() => game.Logged("WARNING: PlayerID2 got no ping from master!!!"));
 		Assert.True(MenuTests.Shown("hudimageNotResponding"));
 		master.Kill();
-		PhotonRun.Until(() => PhotonNetwork.isMasterClient && !MenuTests.Shown("hudimageNotResponding"));
+		Until(() => PhotonNetwork.isMasterClient && !MenuTests.Shown("hudimageNotResponding"));
 		Assert.Equal(2, MasterManager.instance.masterID);
 		game.Clean();
 	}
@@ -237,17 +235,17 @@ public class PhotonRoomTests : IDisposable
 	[Fact]
 	public void FullGameRefusesAndEmptyGameEnds()
 	{
-		var players = new[] { run.Create("Delta", 2), run.Host("wait 8\ncall menu tapUIbutton btnMenuMulti\ncall menu tapUIbutton btnJoinRandom\nwait 300") };
-		PhotonRun.Wait(() => run.Saw("player 2 joined room 'Delta' (2/2)"));
-		var game = PhotonRun.Menu().Run("call menu tapUIbutton btnMenuMulti");
+		var players = new[] { Create("Delta", 2), Host("wait 8\ncall menu tapUIbutton btnMenuMulti\ncall menu tapUIbutton btnJoinRandom\nwait 300") };
+		Wait(() => Saw("player 2 joined room 'Delta' (2/2)"));
+		var game = Menu().Run("call menu tapUIbutton btnMenuMulti");
 		Assert.Equal("Delta 2/2", string.Join(" ", Runner.Find("btnActiveGame(Clone)").GetComponentsInChildren<Text>().Select(t => t.text)));
 		Assert.False(GameRun.Comp<Button>("btnActiveGame(Clone)").interactable);
 		game.Run("call menu tapUIbutton btnJoinRandom");
-		PhotonRun.Until(() => run.Saw("joinrandom '' failed"));
+		Until(() => Saw("joinrandom '' failed"));
 		Assert.False(PhotonNetwork.inRoom);
 		foreach (var p in players) p.Kill();
-		PhotonRun.Until(() => PhotonNetwork.countOfRooms == 0);
-		Assert.True(run.Saw("room 'Delta' ended"));
+		Until(() => PhotonNetwork.countOfRooms == 0);
+		Assert.True(Saw("room 'Delta' ended"));
 		game.Clean();
 	}
 }
