@@ -1,6 +1,10 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using StandIn;
 using UnityEngine;
 using Xunit;
 
@@ -34,6 +38,29 @@ public class MainLevelTests
 		Assert.False(Go("hudLoading").activeSelf);
 		Assert.True(Go("InventoryBtn").activeSelf);
 		game.Clean();
+	}
+
+	// J06: a solo game started while the menu is still connecting keeps playing when that
+	// connection ends later (a server that accepts, never answers, then hangs up).
+	[Fact]
+	public void SoloWhileConnectingKeepsPlaying()
+	{
+		var listener = new TcpListener(IPAddress.Loopback, 0);
+		listener.Start();
+		string address = Settings.PhotonServer;
+		Settings.PhotonServer = "127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port;
+		try
+		{
+			var game = new GameRun().Run("wait 4");
+			var client = listener.AcceptTcpClient();
+			game.Run("call menu tapUIbutton btnSolo\nwait 3");
+			client.Close();
+			Thread.Sleep(500);
+			game.Run("wait 2");
+			Assert.Equal("main", Application.loadedLevelName);
+			Assert.Equal("playing", State);
+		}
+		finally { Settings.PhotonServer = address; listener.Stop(); }
 	}
 
 	// J04 in game: draw distance, sensitivity, wall clip, quality level and high-quality water.

@@ -109,7 +109,9 @@ public class PhotonView : UnityEngine.MonoBehaviour
 
 public static class PhotonNetwork
 {
-	public static bool offlineMode;
+	static bool offline;
+	// Switching offline mode on drops a connection that is open or under way, as PUN's setter does.
+	public static bool offlineMode { get { return offline; } set { if (value) Net.Reset(); offline = value; } }
 	public static bool autoCleanUpPlayerObjects = true;
 	public static bool autoJoinLobby = true;
 	public static int sendRate = 20;
