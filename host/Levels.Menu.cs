@@ -24,8 +24,8 @@ public static partial class Levels
 		RadioGroup("panelSettingsQuality", tap, "btnQuality1", "btnQuality2", "btnQuality3");
 		RadioGroup("panelSettingsSens", tap, "btnSens1", "btnSens2", "btnSens3");
 		RadioGroup("panelSettingsNoclip", tap, "btnNoclipOff", "btnNoclipOn");
-		RadioGroup("panelServer", b => menu.instance.clickServer(), "btnServerASIA", "btnServerUSA", "btnServerEUROPE");
-		RadioGroup("panelPublicPrivate", b => menu.instance.clickPublicPrivate(), "btnPublic", "btnPrivate");
+		RadioGroup("panelServer", b => menu.instance.clickServer(), "btnServerASIA", "btnServerUSA", "btnServerEUROPE").With<RadioButtons>(r => r.defaultValue = "btnServerASIA");
+		RadioGroup("panelPublicPrivate", b => menu.instance.clickPublicPrivate(), "btnPublic", "btnPrivate").With<RadioButtons>(r => r.defaultValue = "btnPublic");
 		MenuPlayer();
 		var gameBtn = ListButton("btnActiveGame", "txtGameName", "txtPlayerCount", "imgLock", "imgpvp");
 		var topBtn = ListButton("btnTop50", "txtPlayerName", "txtPlayerScore");
@@ -48,11 +48,12 @@ public static partial class Levels
 	}
 
 	// A radio group panel with its child buttons; a click selects the button, then calls the menu.
-	static void RadioGroup(string panel, Action<string> then, params string[] buttons)
+	static GameObject RadioGroup(string panel, Action<string> then, params string[] buttons)
 	{
 		var go = Obj(panel, typeof(RadioButtons));
 		foreach (var b in buttons)
 			Child(go, b, typeof(Button)).GetComponent<Button>().onClick.AddListener(() => { go.GetComponent<RadioButtons>().ForceToValue(b); then(b); });
+		return go;
 	}
 
 	// A list button prefab with its texts and icons.

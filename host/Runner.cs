@@ -70,7 +70,7 @@ public class Runner
 			{
 				case "wait": Wait(F(parts[1])); break;
 				case "call": Call(parts[1], parts[2], parts.Length > 3 ? rest(3) : null); break;
-				case "click": Need(parts[1]).GetComponent<Button>().onClick.Invoke(); break;
+				case "click": Click(Need(parts[1])); break;
 				case "type": Type(Need(parts[1]), parts.Length > 2 ? rest(2) : ""); break;
 				case "tap": Tap(Need(parts[1])); break;
 				case "mouse":
@@ -118,12 +118,22 @@ public class Runner
 		return go;
 	}
 
-	// As a uGUI event wired in the editor calls a public method, with its argument.
+	// As a tap on it: a Toggle flips, a Button invokes its onClick.
+	static void Click(GameObject go)
+	{
+		var toggle = go.GetComponent<Toggle>();
+		if (toggle != null) toggle.isOn = !toggle.isOn;
+		else go.GetComponent<Button>().onClick.Invoke();
+	}
+
+	// As a uGUI event wired in the editor calls a public method, with its argument; the store's
+	// purchase callbacks are the store's answer alone.
 	void Call(string objName, string method, string arg)
 	{
+		if (method.StartsWith("successPurchase_")) throw new Exception(method + " is the store's answer alone");
 		var go = Need(objName);
 		foreach (var mb in go.GetComponents<UnityEngine.MonoBehaviour>())
-			foreach (var m in Messages.Find(mb.GetType(), method))
+			foreach (var m in Messages.Find(mb.GetType(), method).Where(m => m.IsPublic))
 			{
 				var ps = m.GetParameters();
 				var words = arg == null ? new string[0] : ps.Length > 1 ? arg.Split(' ') : new[] { arg };
@@ -132,7 +142,7 @@ public class Runner
 				Messages.Send(mb, method, args);
 				return;
 			}
-		throw new Exception(objName + " has no method " + method);
+		throw new Exception(objName + " has no public method " + method);
 	}
 
 	static object Arg(System.Type t, string s)

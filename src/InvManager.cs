@@ -313,8 +313,9 @@ public class InvManager : Photon.MonoBehaviour {
 		}
 		currentHandItem = null;
 		if (slots[HAND] != string.Empty && backPackSlotsUsed() < 16) {
-			addBackPackItem(slots[HAND], null);
+			string item = slots[HAND];
 			slots[HAND] = string.Empty;
+			addBackPackItem(item, null);
 			hud.instance.hudPlayer.GetComponent<hudPlayer>().setHoldItem(string.Empty);
 			sendBodyItems();
 		}

@@ -24,18 +24,22 @@ public class CarTests
 		((GameObject)Object.Instantiate(StandIn.Engine.Prefab("Player"))).transform.parent = Car0.Find(seat);
 	}
 
-	// J31: walk into car0's trigger, VehicleBtn: the master gives the driver seat; the throttle
-	// drives the car and burns fuel, which is saved; headlights on and off; VehicleBtn again: out at
-	// the driver's exit point, and the car stops (still when the driver gets back in).
+	// J31: walk into car0's trigger, VehicleBtn: the master gives the driver seat (the gun in hand goes
+	// into the backpack, the hand button empty); the throttle drives the car and burns fuel, which is
+	// saved; headlights on and off; VehicleBtn again: out at the driver's exit point, and the car
+	// stops (still when the driver gets back in).
 	[Fact]
 	public void WalkToCarDriveAndGetOut()
 	{
-		var game = new GameRun().Run(Solo);
+		var game = new GameRun();
+		aa.instance.ppinvHand = "hand-gunak47:t";
+		game.Run(Solo);
 		var player = BesideCar0();
 		game.Run("axis Vertical 1\nwait 1\naxis Vertical 0");
 		Assert.Equal(0, GameManager.instance.pendingCarNumber);
 		game.Run("tap VehicleBtn");
 		Assert.Equal(Car0.Find("driverSeat"), player.parent);
+		Assert.Equal("", GameRun.Comp<TextMesh>("btnHand").text);
 		Assert.True(Car0.GetComponent<carEffects>().engineSound.isPlaying);
 		Vector3 start = Car0.position;
 		game.Run("axis Vertical 1\nwait 10.2\ntap HeadLightsBtn");

@@ -37,7 +37,7 @@ public class CombatTests
 		t.position = new Vector3(p.x, 0, p.z);
 	}
 
-	// J23: a shot costs one round (saved), hits a zombie, puts debris on a prop; at 0, "noammo".
+	// J23: a shot costs one round (saved), hits a zombie, puts debris on the level's crate; at 0, "noammo".
 	[Fact]
 	public void GunShotsHitByLayerAndUseAmmo()
 	{
@@ -49,9 +49,7 @@ public class CombatTests
 		Assert.Equal(99, PlayerPrefs.GetInt("ppammo"));
 		Assert.InRange(z.health, 1000 - 570, 1000 - 506);
 		z.transform.position = new Vector3(0, 0, 60);
-		var crate = new GameObject("crate", typeof(BoxCollider)).Layer("staticobjects").Tag("prop-wood");
-		crate.GetComponent<BoxCollider>().center = Vector3.up;
-		Aim(game, crate.transform);
+		Aim(game, GameObject.Find("crate").transform);
 		game.Run("wait 0.1\ntap FireGun");
 		Assert.Equal(1, DamageMan.instance.PSbulletDebris.playCount);
 		aa.instance.ppammo = 0;

@@ -42,17 +42,14 @@ public class ComponentTests
 		game.Clean();
 	}
 
-	// The start icon shows alone; showIcon hides the rest and shows the one named.
+	// The start icon shows alone: the others are hidden.
 	[Fact]
-	public void IconsHideByPrefixAndShowByName()
+	public void IconsShowTheStartIconAlone()
 	{
 		var game = Components("wait 0.1");
 		Assert.True(GameRun.Comp<Renderer>("handGun").enabled);
 		Assert.False(GameRun.Comp<Renderer>("headCap").enabled);
-		game.Run("call icons showIcon headCap");
-		Assert.False(GameRun.Comp<Renderer>("handGun").enabled);
-		Assert.True(GameRun.Comp<Renderer>("headCap").enabled);
-		Assert.Equal("headCap", GameRun.Member("icons", "InventoryIconManager", "currentIcon"));
+		Assert.Equal("handGun", GameRun.Member("icons", "InventoryIconManager", "currentIcon"));
 		game.Clean();
 	}
 

@@ -210,8 +210,7 @@ public class MainLevelTests
 		Assert.Equal("again", GameRun.Comp<TextMesh>("lastChatMessage").text);
 		Func<int> sounds = () => UnityEngine.Object.FindObjectsOfType<AudioSource>().Count(s => s.clip != null && s.clip.name == "chatarrive");
 		Assert.Equal(2, sounds());
-		GameRun.Comp<UnityEngine.UI.Toggle>("chatSound").isOn = false;
-		game.Run("type txtMyChat third\ntap BtnSend\ntap closeChatBtn");
+		game.Run("click chatSound\ntype txtMyChat third\ntap BtnSend\ntap closeChatBtn");
 		Assert.Equal(2, sounds());
 		Assert.Equal("playing", State);
 		Assert.False(Go("ChatCanvas").activeSelf);

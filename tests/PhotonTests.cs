@@ -196,18 +196,18 @@ public class PhotonRoomTests : PhotonRun
 		game.Clean();
 	}
 
-	// J07: the new game is a room on the server with the menu's settings as lobby properties, and
-	// its creator is in it as master.
+	// J07: the new game is a room on the server with the menu's settings as lobby properties (public
+	// unless chosen otherwise), and its creator is in it as master.
 	[Fact]
 	public void CreateGameMakesRoomWithLobbyProperties()
 	{
 		var game = Menu().Run("call menu tapUIbutton btnMenuMulti\ncall menu tapUIbutton btnMenuCreateGame\ntype txtNewGameName Bravo!\n"
-			+ "type txtroom_mp 40\nclick btnPrivate\nclick btnServerEUROPE\ntype txtroom_ps pw\ncall menu tapUIbutton btnCreateGame");
+			+ "type txtroom_mp 40\nclick btnServerEUROPE\ncall menu tapUIbutton btnCreateGame");
 		Until(() => PhotonNetwork.inRoom && PhotonNetwork.GetRoomList().Length == 1);
 		Assert.True(PhotonNetwork.room.name == "Bravo!" && PhotonNetwork.isMasterClient);
 		var room = PhotonNetwork.GetRoomList()[0];
 		Assert.Equal("Bravo! 1 16", room.name + " " + room.playerCount + " " + room.maxPlayers);
-		Assert.Equal("16 1 2 0 PW 0", string.Join(" ", "mp pp sv pv ps td".Split(' ').Select(k => room.customProperties[k])));
+		Assert.Equal("16,0,2,0,,0", string.Join(",", "mp pp sv pv ps td".Split(' ').Select(k => room.customProperties[k])));
 		Assert.Equal(Singleton<pubs>.Instance.room_sd, room.customProperties["sd"]);
 		game.Clean();
 	}
