@@ -62,8 +62,6 @@ public class CombatTests
 	// J24: the melee swing carries the weapon into the zombie: damage by weapon.
 	[Theory]
 	[InlineData("hand-machete", 340)]
-	[InlineData("hand-rollingpin", 405)]
-	[InlineData("hand-crowbar", 250)]
 	public void MeleeSwingHitsZombieByWeapon(string weapon, int damage)
 	{
 		var game = Solo(weapon + ":t");

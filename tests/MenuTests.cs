@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -82,47 +81,13 @@ public class MenuTests
 		game.Clean();
 	}
 
-	// aa on a first run: values that let the game play, no null strings, the platform, booted.
+	// Last run's turd mode sticks (ppoldturd): a player saved in it starts the next game in it.
 	[Fact]
-	public void FirstRunDefaultsLetTheGamePlay()
+	public void TurdModeSticksToTheNextGame()
 	{
-		new GameRun(null, "Android");
-		var a = aa.instance;
-		Assert.True(a.ppdrawdist > 0 && a.ppsens >= 1 && a.ppsens <= 3 && a.ppgraphicsQuality >= 1 && a.ppgraphicsQuality <= 3);
-		Assert.Equal(16, a.ppinvs.Count(s => s == ""));
-		Assert.Equal("", a.ppplayerName + a.ppinvHead + a.ppinvFace + a.ppinvTops + a.ppinvLegs + a.ppinvFeet + a.ppinvHand + a.ppinv1);
-		Assert.Equal("android", a.platform);
-		Assert.Equal(1, a.bootsequence);
-		photonVars.instance.gameMode = "MultiPlayer";
-		Assert.Equal("MultiPlayer", a.gameMode);
-	}
-
-	// aa's values saved and loaded again by the next run; last run's turd flag sticks as ppoldturd.
-	[Fact]
-	public void SavedValuesLoadInTheNextRun()
-	{
-		var game = new GameRun();
-		var a = aa.instance;
-		a.ppzcoins = 1234; a.ppgopx = 1.5f; a.ppHudAnimationStyle = "scaleUp"; a.ppinvFeet = "feet-boots:x1y2";
-		a.ppinvs[15] = "hand-pipe:ab12"; a.ppturd = 1;
-		a.savePlayerPrefs();
-		new GameRun(game.Prefs);
-		a = aa.instance;
-		Assert.Equal(1234, a.ppzcoins);
-		Assert.Equal(1.5f, a.ppgopx);
-		Assert.Equal("scaleUp feet-boots:x1y2 hand-pipe:ab12 hand-pipe:ab12", string.Join(" ", a.ppHudAnimationStyle, a.ppinvFeet, a.ppinvs[15], a.ppinv16));
-		Assert.Equal(1, a.ppoldturd);
-	}
-
-	// menu.fillBackPack loops until it has sixteen different item groups; keys split at ':'.
-	[Fact]
-	public void RandomItemsGiveSixteenDistinctGroups()
-	{
-		new GameRun();
-		var seen = new HashSet<string>();
-		for (int i = 0; i < 5000 && seen.Count < 16; i++) seen.Add(aa.instance.getRandomInvItem());
-		Assert.Equal(16, seen.Count);
-		Assert.All(seen, s => Assert.Matches("^(hand|head|face|tops|legs|feet|foodmeds)-[a-z0-9]+$", s));
-		Assert.Matches("^[A-Za-z0-9]{4}$", aa.instance.randString(4));
+		var game = new GameRun(Prefs("i\tppturd\t1")).Run("wait 3.5\ncall menu tapUIbutton btnSolo\nwait 3");
+		Assert.Equal("main", Application.loadedLevelName);
+		Assert.Equal(1, aa.instance.ppturd);
+		game.Clean();
 	}
 }

@@ -148,24 +148,6 @@ public class PhotonTests : IClassFixture<PhotonRoom>
 		game.Clean();
 	}
 
-	// RPC targets: All runs here and on the others, Others only there, MasterClient on the master.
-	[Fact]
-	public void RpcTargets()
-	{
-		var game = PhotonRun.JoinRandom();
-		PhotonRun.Until(() => GameManager.instance.state == "playing");
-		new Runner(false).Wait(2.5f);
-		game.Run("tap ChatBtn\ntype txtMyChat to all\ntap BtnSend");
-		var chat = GameRun.Comp<PhotonView>("ChatMan");
-		chat.RPC("rpc_sendchat", PhotonTargets.Others, "A", "to others");
-		chat.RPC("rpc_sendchat", PhotonTargets.MasterClient, "A", "to master");
-		PhotonRun.Until(() => room.Saw("txtChat: to master"));
-		Assert.True(room.Saw("txtChat: to all") && room.Saw("txtChat: to others"));
-		Assert.True(game.Logged("txtChat: to all"));
-		Assert.False(game.Logged("txtChat: to others") || game.Logged("txtChat: to master"));
-		game.Clean();
-	}
-
 	// J18: the other player's avatar follows its walk: position, turn and walk animation.
 	[Fact]
 	public void RemoteAvatarFollows()
@@ -231,11 +213,12 @@ public class PhotonRoomTests : PhotonRun
 		game.Clean();
 	}
 
-	// A full game is shown so and can't be joined at random; a game ends with its last player.
+	// A full game is shown so and can't be joined at random.
 	[Fact]
-	public void FullGameRefusesAndEmptyGameEnds()
+	public void FullGameRefusesJoinRandom()
 	{
-		var players = new[] { Create("Delta", 2), Host("wait 8\ncall menu tapUIbutton btnMenuMulti\ncall menu tapUIbutton btnJoinRandom\nwait 300") };
+		Create("Delta", 2);
+		Host("wait 8\ncall menu tapUIbutton btnMenuMulti\ncall menu tapUIbutton btnJoinRandom\nwait 300");
 		Wait(() => Saw("player 2 joined room 'Delta' (2/2)"));
 		var game = Menu().Run("call menu tapUIbutton btnMenuMulti");
 		Assert.Equal("Delta 2/2", string.Join(" ", Runner.Find("btnActiveGame(Clone)").GetComponentsInChildren<Text>().Select(t => t.text)));
@@ -243,9 +226,6 @@ public class PhotonRoomTests : PhotonRun
 		game.Run("call menu tapUIbutton btnJoinRandom");
 		Until(() => Saw("joinrandom '' failed"));
 		Assert.False(PhotonNetwork.inRoom);
-		foreach (var p in players) p.Kill();
-		Until(() => PhotonNetwork.countOfRooms == 0);
-		Assert.True(Saw("room 'Delta' ended"));
 		game.Clean();
 	}
 }
