@@ -25,8 +25,7 @@ namespace ChartboostSDK
 
 	public enum CBImpressionError
 	{
-		Internal,
-		NoAdFound
+		Internal
 	}
 
 	public static class Chartboost

@@ -15,8 +15,7 @@ namespace GoogleMobileAds.Api
 	public enum Gender
 	{
 		Unknown,
-		Male,
-		Female
+		Male
 	}
 
 	public class AdSize

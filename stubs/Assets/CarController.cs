@@ -25,14 +25,6 @@ public class CarController : MonoBehaviour
 		get { return speed; }
 	}
 
-	public float MaxSpeed {
-		get { return maxSpeed; }
-	}
-
-	public float CurrentSteerAngle {
-		get { return steerAngle; }
-	}
-
 	// steering -1..1 (left..right), accel 0..1, footbrake -1..0 (brake, then reverse when
 	// stopped), handbrake 0..1. Moves the car for this frame's Time.deltaTime.
 	public void Move(float steering, float accel, float footbrake, float handbrake)

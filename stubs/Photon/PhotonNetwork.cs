@@ -13,16 +13,15 @@ namespace Photon
 	public class MonoBehaviour : UnityEngine.MonoBehaviour
 	{
 		public PhotonView photonView { get { return GetComponent<PhotonView>(); } }
-		public PhotonView networkView { get { return photonView; } }
 	}
 }
 
 [AttributeUsage(AttributeTargets.Method)]
 public class RPC : Attribute { }
 
-public enum PhotonTargets { All, Others, MasterClient, AllBuffered, OthersBuffered, AllViaServer }
+public enum PhotonTargets { All, Others, MasterClient, AllBuffered, AllViaServer }
 
-public enum DisconnectCause { ExceptionOnConnect, SecurityExceptionOnConnect, TimeoutDisconnect, InternalReceiveException, DisconnectByServer, DisconnectByServerLogic, DisconnectByServerUserLimit, Exception, MaxCcuReached }
+public enum DisconnectCause { ExceptionOnConnect, DisconnectByServer }
 
 public class TypedLobby
 {
@@ -80,7 +79,6 @@ public class PhotonStream
 	internal readonly List<object> data = new List<object>();
 	int read;
 	public bool isWriting { get; internal set; }
-	public bool isReading { get { return !isWriting; } }
 	public int Count { get { return data.Count; } }
 	public PhotonStream(bool write, object[] incoming) { isWriting = write; if (incoming != null) data.AddRange(incoming); }
 	public void SendNext(object o) { data.Add(o); }
@@ -94,7 +92,6 @@ public class PhotonView : UnityEngine.MonoBehaviour
 	public int ownerId;
 	public int instantiationId;
 	public Component observed;
-	public bool isSceneView { get { return instantiationId == 0; } }
 	public bool isMine { get { return PhotonNetwork.offlineMode || (ownerId == 0 ? PhotonNetwork.isMasterClient : PhotonNetwork.player != null && ownerId == PhotonNetwork.player.ID); } }
 	public PhotonPlayer owner { get { return PhotonPlayer.Find(ownerId); } }
 
@@ -113,7 +110,6 @@ public static class PhotonNetwork
 	// Switching offline mode on drops a connection that is open or under way, as PUN's setter does.
 	public static bool offlineMode { get { return offline; } set { if (value) Net.Reset(); offline = value; } }
 	public static bool autoCleanUpPlayerObjects = true;
-	public static bool autoJoinLobby = true;
 	public static int sendRate = 20;
 	public static int sendRateOnSerialize = 10;
 	public static bool isMessageQueueRunning = true;
@@ -128,7 +124,6 @@ public static class PhotonNetwork
 
 	public static PhotonPlayer player { get { return localPlayer; } }
 	public static PhotonPlayer[] playerList { get { return players.ToArray(); } }
-	public static PhotonPlayer[] otherPlayers { get { return players.Where(p => p != localPlayer).ToArray(); } }
 	public static Room room { get { return currentRoom; } }
 	public static bool connected { get { return offlineMode || Net.Connected; } }
 	public static bool connectedAndReady { get { return connected; } }
@@ -139,7 +134,6 @@ public static class PhotonNetwork
 	public static int countOfRooms { get { return offlineMode ? 0 : Net.Rooms.Count; } }
 	public static int countOfPlayers { get { return offlineMode ? 1 : Net.PlayersOnline; } }
 	public static int countOfPlayersInRooms { get { return offlineMode ? (inRoom ? 1 : 0) : Net.PlayersInRooms; } }
-	public static int countOfPlayersOnMaster { get { return countOfPlayers - countOfPlayersInRooms; } }
 	public static double time { get { return Time.realtimeSinceStartup; } }
 
 	static PhotonNetwork() { UnityEngine.Object.staticCaches.Add(Reset); }
@@ -194,12 +188,6 @@ public static class PhotonNetwork
 	{
 		if (offlineMode) return CreateRoom(roomName, options, lobby);
 		return Net.Send("joinorcreate", roomName, options ?? new RoomOptions());
-	}
-
-	public static bool JoinRoom(string roomName)
-	{
-		if (offlineMode) return false;
-		return Net.Send("join", roomName);
 	}
 
 	public static bool JoinRandomRoom()

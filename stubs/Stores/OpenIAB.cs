@@ -18,14 +18,12 @@ namespace OnePF
 	public enum OptionsVerifyMode
 	{
 		VERIFY_EVERYTHING,
-		VERIFY_SKIP,
-		VERIFY_ONLY_KNOWN
+		VERIFY_SKIP
 	}
 
 	public enum SearchStrategy
 	{
 		INSTALLER,
-		BEST_FIT,
 		INSTALLER_THEN_BEST_FIT
 	}
 

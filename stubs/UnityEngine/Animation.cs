@@ -13,7 +13,6 @@ namespace UnityEngine
 {
 	public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
 	public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
-	public enum AnimationBlendMode { Blend, Additive }
 
 	public class AnimationClip : Object
 	{
@@ -58,9 +57,7 @@ namespace UnityEngine
 		public float weight;
 		public int layer;
 		public WrapMode wrapMode;
-		public AnimationBlendMode blendMode;
 		public float length { get { return clip.length; } }
-		public float normalizedTime { get { return length > 0 ? time / length : 0; } set { time = value * length; } }
 		public void AddMixingTransform(Transform mix) { }
 		public void AddMixingTransform(Transform mix, bool recursive) { }
 		internal WrapMode Wrap { get { var w = wrapMode != WrapMode.Default ? wrapMode : owner.wrapMode; return w != WrapMode.Default ? w : clip.wrapMode; } }
@@ -91,8 +88,6 @@ namespace UnityEngine
 				return states.First(x => x.name == name);
 			}
 		}
-		public int GetClipCount() { return states.Count; }
-		public AnimationClip GetClip(string name) { var s = states.FirstOrDefault(x => x.name == name); return s == null ? null : s.clip; }
 		public IEnumerator GetEnumerator() { return states.ToList().GetEnumerator(); }
 		internal override void AfterClone(Component source)
 		{
@@ -120,9 +115,6 @@ namespace UnityEngine
 		public void Blend(string name, float weight, float fade) { var s = this[name]; if (!s.enabled) s.time = 0; s.enabled = true; s.weight = weight; }
 		public void Stop() { foreach (var s in states) { s.enabled = false; s.time = 0; } }
 		public void Stop(string name) { var s = states.FirstOrDefault(x => x.name == name); if (s != null) { s.enabled = false; s.time = 0; } }
-		public void Rewind() { foreach (var s in states) s.time = 0; }
-		public void Rewind(string name) { this[name].time = 0; }
-		public void Sample() { }
 
 		internal void Tick(float dt)
 		{
@@ -177,13 +169,9 @@ namespace UnityEngine
 	public class NavMeshAgent : Behaviour
 	{
 		public float speed = 3.5f;
-		public float angularSpeed = 120;
-		public float acceleration = 8;
 		public float stoppingDistance;
 		public bool updateRotation = true;
 		public bool updatePosition = true;
-		public bool autoBraking = true;
-		public float baseOffset;
 		public float radius = 0.5f;
 		public float height = 2;
 		public bool isStopped;
@@ -193,17 +181,10 @@ namespace UnityEngine
 		internal override void OnAdded() { Ticker.all.Add(this); }
 		internal override void OnDestroyed() { Ticker.all.Remove(this); base.OnDestroyed(); }
 
-		public Vector3 destination { get { return dest; } set { SetDestination(value); } }
-		public bool hasPath { get { return hasDest; } }
-		public bool pathPending { get { return false; } }
-		public float remainingDistance { get { return hasDest ? Vector3.Distance(Flat(transform.position), Flat(dest)) : 0; } }
 		public bool SetDestination(Vector3 target) { dest = target; hasDest = true; return true; }
 		public void Stop() { isStopped = true; velocity = Vector3.zero; }
 		public void Stop(bool stopUpdates) { Stop(); }
 		public void Resume() { isStopped = false; }
-		public void ResetPath() { hasDest = false; velocity = Vector3.zero; }
-		public bool Warp(Vector3 p) { transform.position = p; return true; }
-		static Vector3 Flat(Vector3 v) { return new Vector3(v.x, 0, v.z); }
 
 		internal void Tick(float dt)
 		{
@@ -222,7 +203,7 @@ namespace UnityEngine
 		}
 	}
 
-	public enum AudioRolloffMode { Logarithmic, Linear, Custom }
+	public enum AudioRolloffMode { Logarithmic }
 
 	public class AudioClip : Object
 	{
@@ -237,22 +218,16 @@ namespace UnityEngine
 		public float pitch = 1;
 		public float volume = 1;
 		public bool loop;
-		public bool mute;
 		public bool playOnAwake = true;
 		public float spatialBlend;
 		public float minDistance = 1;
 		public float maxDistance = 500;
-		public float priority = 128;
-		public float dopplerLevel = 1;
 		public AudioRolloffMode rolloffMode;
 		float started = -1;
 		public int playCount { get; private set; }
 		public void Play() { started = Time.realtimeSinceStartup; playCount++; }
 		public void Play(ulong delay) { Play(); }
-		public void PlayOneShot(AudioClip c) { playCount++; }
-		public void PlayOneShot(AudioClip c, float volumeScale) { playCount++; }
 		public void Stop() { started = -1; }
-		public void Pause() { started = -1; }
 		public float time { get { return isPlaying ? Time.realtimeSinceStartup - started : 0; } set { } }
 		public bool isPlaying
 		{

@@ -29,7 +29,7 @@ namespace StandIn
 	// The store stand-ins answer unpaid; only test code sets this.
 	public static class Stores
 	{
-		public static bool Paid;
+		internal static bool Paid;
 	}
 
 	public static class Engine

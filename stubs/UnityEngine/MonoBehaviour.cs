@@ -11,7 +11,6 @@ namespace UnityEngine
 	public class MonoBehaviour : Behaviour
 	{
 		internal bool started;
-		public bool useGUILayout = true;
 
 		internal override void Wake()
 		{
@@ -52,8 +51,6 @@ namespace UnityEngine
 			Engine.invokes.Add(new InvokeCall { target = this, method = method, time = Time.time + time, repeat = Math.Max(repeatRate, 0.0001f) });
 		}
 		public void CancelInvoke() { Engine.invokes.RemoveAll(i => i.target == (object)this); }
-		public void CancelInvoke(string method) { Engine.invokes.RemoveAll(i => i.target == (object)this && i.method == method); }
-		public bool IsInvoking(string method) { return Engine.invokes.Any(i => i.target == (object)this && i.method == method); }
 
 		public Coroutine StartCoroutine(IEnumerator routine) { return Begin(routine, null); }
 		public Coroutine StartCoroutine(string method) { return StartCoroutine(method, null); }
@@ -69,7 +66,6 @@ namespace UnityEngine
 			Debug.LogError("Coroutine '" + method + "' couldn't be started!");
 			return null;
 		}
-		public Coroutine StartCoroutine_Auto(IEnumerator routine) { return Begin(routine, null); }
 
 		Coroutine Begin(IEnumerator routine, string name)
 		{
@@ -108,8 +104,6 @@ namespace UnityEngine
 		internal float seconds;
 		public WaitForSeconds(float seconds) { this.seconds = seconds; }
 	}
-	public sealed class WaitForEndOfFrame : YieldInstruction { }
-	public sealed class WaitForFixedUpdate : YieldInstruction { }
 
 	public abstract class CustomYieldInstruction : IEnumerator
 	{

@@ -19,7 +19,6 @@ namespace UnityEngine
 		string _name = "";
 
 		public virtual string name { get { return _name; } set { _name = value ?? ""; } }
-		public int GetInstanceID() { return id; }
 		public override string ToString() { return name + " (" + GetType().Name + ")"; }
 		public override int GetHashCode() { return id; }
 		public override bool Equals(object o) { return ReferenceEquals(this, o) || (o == null && destroyed); }
@@ -40,7 +39,6 @@ namespace UnityEngine
 			if (t <= 0) { if (!Engine.pendingDestroy.Contains(o)) Engine.pendingDestroy.Add(o); }
 			else Engine.Later(t, () => { if (!IsNull(o)) DestroyNow(o); });
 		}
-		public static void DestroyImmediate(Object o) { if (!IsNull(o)) DestroyNow(o); }
 
 		internal static void DestroyNow(Object o)
 		{
@@ -156,7 +154,6 @@ namespace UnityEngine
 	public class NonCloned : Attribute { }
 
 	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
-	public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
 
 	public sealed class GameObject : Object
 	{
@@ -194,7 +191,6 @@ namespace UnityEngine
 			}
 		}
 		public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
-		public bool isStatic { get; set; }
 
 		public void SetActive(bool value)
 		{
@@ -234,7 +230,6 @@ namespace UnityEngine
 		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
 		public Component GetComponent(string type) { return components.FirstOrDefault(c => c.GetType().Name == type); }
 		public T[] GetComponents<T>() { return components.OfType<T>().ToArray(); }
-		public T GetComponentInChildren<T>() { return transform.GetComponentInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>() { return transform.GetComponentsInChildren<T>(false); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return transform.GetComponentsInChildren<T>(includeInactive); }
 
@@ -249,12 +244,6 @@ namespace UnityEngine
 					any |= value == null ? Messages.Send(c, method) : Messages.Send(c, method, value);
 			if (!any && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + method + " has no receiver!");
 		}
-		public void BroadcastMessage(string method, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			foreach (Transform t in transform.AllChildren(false)) t.gameObject.SendMessage(method, null, SendMessageOptions.DontRequireReceiver);
-		}
-
-		public bool CompareTag(string t) { return tag == t; }
 
 		public static GameObject Find(string name)
 		{
@@ -271,17 +260,8 @@ namespace UnityEngine
 			}
 			return Engine.Objects.FirstOrDefault(o => o.name == name && o.activeInHierarchy);
 		}
-		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
 		public static GameObject FindGameObjectWithTag(string tag) { return Engine.Objects.FirstOrDefault(o => o.tag == tag && o.activeInHierarchy); }
 		public static GameObject[] FindGameObjectsWithTag(string tag) { return Engine.Objects.Where(o => o.tag == tag && o.activeInHierarchy).ToArray(); }
-
-		public static GameObject CreatePrimitive(PrimitiveType type)
-		{
-			var go = new GameObject(type.ToString());
-			go.AddComponent<MeshRenderer>();
-			go.AddComponent<BoxCollider>();
-			return go;
-		}
 	}
 
 	public class Component : Object
@@ -302,7 +282,6 @@ namespace UnityEngine
 		public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
 		public Component GetComponent(string type) { return gameObject.GetComponent(type); }
 		public T[] GetComponents<T>() { return gameObject.GetComponents<T>(); }
-		public T GetComponentInChildren<T>() { return transform.GetComponentInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>() { return gameObject.GetComponentsInChildren<T>(false); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return gameObject.GetComponentsInChildren<T>(includeInactive); }
 		public T GetComponentInParent<T>()
@@ -314,7 +293,6 @@ namespace UnityEngine
 		public void SendMessage(string method, object value) { gameObject.SendMessage(method, value); }
 		public void SendMessage(string method, SendMessageOptions options) { gameObject.SendMessage(method, options); }
 		public void SendMessage(string method, object value, SendMessageOptions options) { gameObject.SendMessage(method, value, options); }
-		public bool CompareTag(string t) { return gameObject.tag == t; }
 	}
 
 	public class Behaviour : Component
@@ -372,11 +350,8 @@ namespace UnityEngine
 				foreach (Transform t in AllChildren(false)) foreach (var c in t.gameObject.components.ToList()) { if (now) c.Wake(); else c.Sleep(); }
 		}
 		public Transform root { get { var t = this; while (t.parentT != null) t = t.parentT; return t; } }
-		public int childCount { get { return children.Count; } }
 		public Transform GetChild(int i) { return children[i]; }
 		public IEnumerator GetEnumerator() { return children.ToList().GetEnumerator(); }
-		public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t.parentT) if (t == p) return true; return false; }
-		public void DetachChildren() { foreach (var c in children.ToList()) c.SetParent(null, true); }
 
 		// This transform and all below it, depth first; inactive branches only when asked.
 		public IEnumerable<Transform> AllChildren(bool includeInactive)
@@ -397,13 +372,7 @@ namespace UnityEngine
 			}
 			return t;
 		}
-		public Transform FindChild(string path) { return Find(path); }
 
-		public new T GetComponentInChildren<T>()
-		{
-			foreach (var t in AllChildren(false)) { var c = t.gameObject.GetComponent<T>(); if (c != null && t.gameObject.activeInHierarchy) return c; }
-			return default(T);
-		}
 		public new T[] GetComponentsInChildren<T>(bool includeInactive)
 		{
 			return AllChildren(includeInactive).SelectMany(t => t.gameObject.components.OfType<T>()).ToArray();
@@ -441,7 +410,6 @@ namespace UnityEngine
 		}
 		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
 		public Vector3 TransformDirection(float x, float y, float z) { return rotation * new Vector3(x, y, z); }
-		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
 
 		public void Translate(Vector3 v) { Translate(v, Space.Self); }
 		public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z), Space.Self); }
@@ -456,12 +424,6 @@ namespace UnityEngine
 			else rotation = q * rotation;
 		}
 		public void Rotate(Vector3 axis, float angle) { lrot = lrot * Quaternion.AngleAxis(angle, axis); }
-		public void RotateAround(Vector3 point, Vector3 axis, float angle)
-		{
-			var q = Quaternion.AngleAxis(angle, axis);
-			position = point + q * (position - point);
-			rotation = q * rotation;
-		}
 		public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
 		public void LookAt(Transform target, Vector3 up) { LookAt(target.position, up); }
 		public void LookAt(Vector3 target) { LookAt(target, Vector3.up); }

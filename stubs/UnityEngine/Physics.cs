@@ -9,9 +9,8 @@ using StandIn;
 
 namespace UnityEngine
 {
-	public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
-	[Flags] public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
-	public enum QueryTriggerInteraction { UseGlobal, Ignore, Collide }
+	public enum ForceMode { Force, Impulse, VelocityChange }
+	[Flags] public enum CollisionFlags { None = 0, Below = 4 }
 
 	public struct RaycastHit
 	{
@@ -29,7 +28,6 @@ namespace UnityEngine
 		public GameObject gameObject { get { return collider.gameObject; } }
 		public Transform transform { get { return collider.transform; } }
 		public Rigidbody rigidbody { get { return collider.attachedRigidbody; } }
-		public Vector3 relativeVelocity { get; internal set; }
 	}
 
 	public class ControllerColliderHit
@@ -68,11 +66,6 @@ namespace UnityEngine
 		}
 		internal override void OnAdded() { Physics.colliders.Add(this); }
 		internal override void OnDestroyed() { Physics.colliders.Remove(this); base.OnDestroyed(); }
-		public Vector3 ClosestPointOnBounds(Vector3 p)
-		{
-			var b = bounds;
-			return new Vector3(Mathf.Clamp(p.x, b.min.x, b.max.x), Mathf.Clamp(p.y, b.min.y, b.max.y), Mathf.Clamp(p.z, b.min.z, b.max.z));
-		}
 	}
 
 	public class BoxCollider : Collider
@@ -113,7 +106,6 @@ namespace UnityEngine
 	{
 		public Vector3 center = Vector3.zero;
 		public Vector3 size = Vector3.one;
-		public bool convex;
 		internal override Vector3 LocalCenter { get { return center; } }
 		internal override Vector3 LocalSize { get { return size; } }
 	}
@@ -129,15 +121,10 @@ namespace UnityEngine
 	public class Rigidbody : Component
 	{
 		public Vector3 velocity;
-		public Vector3 angularVelocity;
 		public Vector3 centerOfMass;
 		public float mass = 1;
-		public float drag;
-		public float angularDrag = 0.05f;
 		public bool isKinematic;
-		public bool useGravity = true;
 		public bool detectCollisions = true;
-		public bool freezeRotation;
 		public Vector3 position { get { return transform.position; } set { transform.position = value; } }
 		public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
 		public void AddForce(Vector3 f) { AddForce(f, ForceMode.Force); }
@@ -156,10 +143,7 @@ namespace UnityEngine
 			if (radius > 0 && d.magnitude > radius) return;
 			AddForce((d.normalized + Vector3.up * upwards) * force * (radius > 0 ? 1 - d.magnitude / radius : 1), mode);
 		}
-		public void MovePosition(Vector3 p) { transform.position = p; }
-		public void MoveRotation(Quaternion r) { transform.rotation = r; }
 		public void Sleep() { velocity = Vector3.zero; }
-		public void WakeUp() { }
 	}
 
 	public class CharacterController : Collider
@@ -167,7 +151,6 @@ namespace UnityEngine
 		public Vector3 center = Vector3.zero;
 		public float radius = 0.5f;
 		public float height = 2;
-		public float slopeLimit = 45;
 		public float stepOffset = 0.3f;
 		public bool detectCollisions = true;
 		public bool isGrounded { get; private set; }
@@ -208,7 +191,6 @@ namespace UnityEngine
 		static HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
 		public static Vector3 gravity = new Vector3(0, -9.81f, 0);
 		public const int DefaultRaycastLayers = ~4;
-		public const int AllLayers = ~0;
 		public static bool queriesHitTriggers = true;
 
 		internal static void Reset() { colliders.Clear(); touching.Clear(); }
@@ -255,10 +237,6 @@ namespace UnityEngine
 			foreach (var c in colliders.ToList())
 				if (Hit(c, ray, maxDistance, layerMask, out d)) hits.Add(new RaycastHit { collider = c, distance = d, point = ray.GetPoint(d) });
 			return hits.OrderBy(h => h.distance).ToArray();
-		}
-		public static Collider[] OverlapSphere(Vector3 p, float radius, int layerMask = AllLayers)
-		{
-			return colliders.Where(c => c.Live && ((1 << c.gameObject.layer) & layerMask) != 0 && (c.ClosestPointOnBounds(p) - p).magnitude <= radius).ToArray();
 		}
 
 		static Vector3 Normal(Bounds b, Vector3 p)

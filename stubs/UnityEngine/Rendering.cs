@@ -13,12 +13,6 @@ namespace UnityEngine
 	{
 		public int width = 64, height = 64;
 	}
-	public class Texture2D : Texture
-	{
-		public Texture2D(int width, int height) { this.width = width; this.height = height; }
-	}
-
-	public class Sprite : Object { }
 
 	public class Shader : Object
 	{
@@ -41,13 +35,8 @@ namespace UnityEngine
 			foreach (var kv in source.props) props[kv.Key] = kv.Value;
 		}
 		public void SetTextureOffset(string prop, Vector2 offset) { if (prop == "_MainTex") mainTextureOffset = offset; else props[prop + "_ST"] = offset; }
-		public Vector2 GetTextureOffset(string prop) { object v; return prop == "_MainTex" ? mainTextureOffset : props.TryGetValue(prop + "_ST", out v) ? (Vector2)v : Vector2.zero; }
-		public void SetColor(string prop, Color c) { if (prop == "_Color") color = c; else props[prop] = c; }
-		public Color GetColor(string prop) { object v; return prop == "_Color" ? color : props.TryGetValue(prop, out v) ? (Color)v : Color.white; }
 		public void SetFloat(string prop, float f) { props[prop] = f; }
 		public float GetFloat(string prop) { object v; return props.TryGetValue(prop, out v) ? (float)v : 0; }
-		public void SetTexture(string prop, Texture t) { if (prop == "_MainTex") mainTexture = t; else props[prop] = t; }
-		public bool HasProperty(string prop) { return prop == "_Color" || prop == "_MainTex" || props.ContainsKey(prop); }
 	}
 
 	public class Renderer : Component
@@ -60,22 +49,16 @@ namespace UnityEngine
 			get { if (!own) { shared = new Material(shared); own = true; } return shared; }
 			set { shared = value; own = true; }
 		}
-		public Material sharedMaterial { get { return shared; } set { shared = value; own = false; } }
-		public Material[] materials { get { return new[] { material }; } set { if (value.Length > 0) material = value[0]; } }
-		public Material[] sharedMaterials { get { return new[] { shared }; } set { if (value.Length > 0) sharedMaterial = value[0]; } }
 		public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
 		public Bounds bounds { get { return new Bounds(transform.position, transform.lossyScale); } }
 		internal override void AfterClone(Component source) { own = false; }
 	}
 	public class MeshRenderer : Renderer { }
 	public class SkinnedMeshRenderer : Renderer { }
-	public class LineRenderer : Renderer { }
 
-	public enum LightType { Spot, Directional, Point }
+	public enum LightType { Spot, Point }
 	public class Light : Behaviour
 	{
-		public float intensity = 1;
-		public float range = 10;
 		public Color color = Color.white;
 		public LightType type = LightType.Point;
 	}
@@ -85,18 +68,13 @@ namespace UnityEngine
 	{
 		public float duration = 1;
 		public bool loop;
-		public bool enableEmission = true;
-		public float emissionRate = 10;
 		float playStart = -1;
 		public int playCount { get; private set; }
 		public void Play() { Play(true); }
 		public void Play(bool withChildren) { playStart = Time.time; playCount++; }
 		public void Stop() { playStart = -1; }
 		public void Stop(bool withChildren) { Stop(); }
-		public void Clear() { }
-		public void Emit(int count) { Play(); }
 		public bool isPlaying { get { return playStart >= 0 && (loop || Time.time - playStart < duration); } }
-		public bool isStopped { get { return !isPlaying; } }
 	}
 
 	public static class TextOut
@@ -109,7 +87,6 @@ namespace UnityEngine
 	{
 		string _text = "";
 		public Color color = Color.white;
-		public int fontSize;
 		public string text { get { return _text; } set { value = value ?? ""; if (value != _text) { _text = value; TextOut.Changed(this, value); } } }
 	}
 
@@ -117,7 +94,6 @@ namespace UnityEngine
 	{
 		string _text = "";
 		public Color color = Color.white;
-		public int fontSize;
 		public string text { get { return _text; } set { value = value ?? ""; if (value != _text) { _text = value; TextOut.Changed(this, value); } } }
 	}
 
@@ -125,7 +101,6 @@ namespace UnityEngine
 	public class GUIStyle
 	{
 		public static GUIStyle none { get { return new GUIStyle(); } }
-		public int fontSize;
 	}
 
 	public class TerrainData : Object
@@ -137,15 +112,11 @@ namespace UnityEngine
 	{
 		public TerrainData terrainData = new TerrainData();
 		public float detailObjectDensity = 1;
-		public float detailObjectDistance = 80;
-		public float treeDistance = 5000;
-		public float basemapDistance = 1000;
 		public Vector3 size { get { return terrainData.size; } }
 		public static Terrain activeTerrain { get { return FindObjectOfType<Terrain>(); } }
-		public float SampleHeight(Vector3 p) { return 0; }
 	}
 
-	public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
+	public enum CameraClearFlags { Skybox = 1, Depth = 3 }
 
 	public class Camera : Behaviour
 	{
@@ -156,7 +127,6 @@ namespace UnityEngine
 		public float orthographicSize = 5;
 		public float depth;
 		public int cullingMask = -1;
-		public Color backgroundColor = Color.black;
 		public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
 		public Rect rect = new Rect(0, 0, 1, 1);
 		public float aspect { get { return (float)pixelWidth / pixelHeight; } }
@@ -165,7 +135,6 @@ namespace UnityEngine
 
 		public static Camera main { get { return Engine.Objects.Where(o => o.tag == "MainCamera" && o.activeInHierarchy).Select(o => o.GetComponent<Camera>()).FirstOrDefault(c => c != null && c.enabled); } }
 		public static Camera current { get; internal set; }
-		public static Camera[] allCameras { get { return FindObjectsOfType<Camera>().Where(c => c.enabled).ToArray(); } }
 
 		float Tan { get { return (float)Math.Tan(fieldOfView * Math.PI / 360); } }
 

@@ -12,20 +12,10 @@ namespace UnityEngine
 {
 	public static class Debug
 	{
-		public static bool isDebugBuild { get { return true; } }
 		public static void Log(object message) { Engine.Log(message == null ? "Null" : message.ToString()); }
 		public static void Log(object message, Object context) { Log(message); }
 		public static void LogWarning(object message) { Log(message); }
-		public static void LogWarning(object message, Object context) { Log(message); }
 		public static void LogError(object message) { Log(message); }
-		public static void LogError(object message, Object context) { Log(message); }
-		public static void LogException(Exception e) { Log("Exception: " + e); }
-		public static void DrawRay(Vector3 start, Vector3 dir) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
-		public static void DrawLine(Vector3 start, Vector3 end) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
 	}
 
 	public static class Time
@@ -35,12 +25,7 @@ namespace UnityEngine
 		public static float deltaTime { get; private set; }
 		public static float unscaledDeltaTime { get; private set; }
 		public static float realtimeSinceStartup { get; private set; }
-		public static float timeSinceLevelLoad { get { return time; } }
-		public static float smoothDeltaTime { get { return deltaTime; } }
-		public static float fixedTime { get { return time; } }
-		public static int frameCount { get { return Engine.FrameCount; } }
 		public static float fixedDeltaTime { get; set; } = Engine.Step;
-		public static float maximumDeltaTime { get; set; } = 0.3333f;
 		public static float timeScale { get { return scale; } set { scale = Math.Max(0, value); } }
 
 		internal static void Advance(float step)
@@ -66,11 +51,7 @@ namespace UnityEngine
 
 	public enum KeyCode
 	{
-		None, Backspace, Tab, Return, Escape, Space, Menu, Delete, UpArrow, DownArrow, LeftArrow, RightArrow,
-		A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-		Alpha0, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-		LeftShift, RightShift, LeftControl, RightControl, LeftAlt, RightAlt,
-		Mouse0, Mouse1, Mouse2, F1, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12
+		None, Escape, Menu
 	}
 
 	public static class Input
@@ -116,25 +97,17 @@ namespace UnityEngine
 		static string Key(KeyCode k) { return k.ToString(); }
 		public static bool GetKey(KeyCode k) { return held.Contains(Key(k)); }
 		public static bool GetKey(string k) { return held.Contains(k); }
-		public static bool GetKeyDown(KeyCode k) { return down.Contains(Key(k)); }
-		public static bool GetKeyDown(string k) { return down.Contains(k); }
 		public static bool GetKeyUp(KeyCode k) { return up.Contains(Key(k)); }
 		public static bool GetKeyUp(string k) { return up.Contains(k); }
 		public static bool GetButton(string b) { return held.Contains(b); }
-		public static bool GetButtonDown(string b) { return down.Contains(b); }
-		public static bool GetButtonUp(string b) { return up.Contains(b); }
 		public static float GetAxis(string a) { float v; return axes.TryGetValue(a, out v) ? v : 0; }
-		public static float GetAxisRaw(string a) { return GetAxis(a); }
 		public static bool GetMouseButton(int b) { return held.Contains("Mouse" + b); }
 		public static bool GetMouseButtonDown(int b) { return down.Contains("Mouse" + b); }
 		public static bool GetMouseButtonUp(int b) { return up.Contains("Mouse" + b); }
 		public static Vector3 mousePosition { get { return mouse; } }
-		public static bool anyKey { get { return held.Count > 0; } }
-		public static bool anyKeyDown { get { return down.Count > 0; } }
 		public static int touchCount { get { return touchList.Length; } }
 		public static Touch[] touches { get { return touchList.ToArray(); } }
 		public static Touch GetTouch(int i) { return touchList[i]; }
-		public static bool multiTouchEnabled { get; set; }
 		public static void ResetInputAxes() { axes.Clear(); down.Clear(); up.Clear(); }
 	}
 
@@ -146,12 +119,7 @@ namespace UnityEngine
 		{
 			get { RuntimePlatform p; return Enum.TryParse(Settings.Platform, true, out p) ? p : RuntimePlatform.LinuxPlayer; }
 		}
-		public static bool isMobilePlatform { get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; } }
 		public static string loadedLevelName { get { return Engine.LoadedLevel; } }
-		public static bool isEditor { get { return false; } }
-		public static bool runInBackground { get; set; }
-		public static int targetFrameRate { get; set; }
-		public static string persistentDataPath { get { return Directory.GetCurrentDirectory(); } }
 		public static void LoadLevel(string name) { Engine.LoadLevel(name); }
 		public static void Quit() { Engine.Quit(); }
 		public static void OpenURL(string url) { Engine.Log("Application.OpenURL " + url); }
@@ -196,8 +164,6 @@ namespace UnityEngine
 		public static string GetString(string key) { return GetString(key, ""); }
 		public static string GetString(string key, string def) { object v; return Values.TryGetValue(key, out v) && v is string ? (string)v : def; }
 		public static bool HasKey(string key) { return Values.ContainsKey(key); }
-		public static void DeleteKey(string key) { Values.Remove(key); }
-		public static void DeleteAll() { Values.Clear(); }
 	}
 
 	public static class SleepTimeout
@@ -210,18 +176,15 @@ namespace UnityEngine
 	{
 		public static int width { get { return 1280; } }
 		public static int height { get { return 720; } }
-		public static float dpi { get { return 160; } }
 		public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
 	}
 
-	public enum QualityLevel { Fastest, Fast, Simple, Good, Beautiful, Fantastic }
+	public enum QualityLevel { Fastest, Fast, Simple, Good }
 
 	public static class QualitySettings
 	{
 		public static QualityLevel currentLevel { get; set; } = QualityLevel.Good;
 		public static int vSyncCount { get; set; }
-		public static int GetQualityLevel() { return (int)currentLevel; }
-		public static void SetQualityLevel(int level) { currentLevel = (QualityLevel)level; }
 	}
 
 	public class TouchScreenKeyboard

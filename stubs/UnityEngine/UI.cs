@@ -14,8 +14,6 @@ namespace UnityEngine.Events
 	{
 		readonly List<UnityAction> listeners = new List<UnityAction>();
 		public void AddListener(UnityAction a) { listeners.Add(a); }
-		public void RemoveListener(UnityAction a) { listeners.Remove(a); }
-		public void RemoveAllListeners() { listeners.Clear(); }
 		public void Invoke() { foreach (var l in listeners.ToArray()) l(); }
 	}
 
@@ -23,8 +21,6 @@ namespace UnityEngine.Events
 	{
 		readonly List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
 		public void AddListener(UnityAction<T0> a) { listeners.Add(a); }
-		public void RemoveListener(UnityAction<T0> a) { listeners.Remove(a); }
-		public void RemoveAllListeners() { listeners.Clear(); }
 		public void Invoke(T0 v) { foreach (var l in listeners.ToArray()) l(v); }
 	}
 }
@@ -43,22 +39,16 @@ namespace UnityEngine.UI
 	public class Graphic : EventSystems.UIBehaviour
 	{
 		public Color color = Color.white;
-		public bool raycastTarget = true;
 	}
 	public class MaskableGraphic : Graphic { }
 
 	public class Text : MaskableGraphic
 	{
 		string _text = "";
-		public int fontSize = 14;
 		public string text { get { return _text; } set { value = value ?? ""; if (value != _text) { _text = value; TextOut.Changed(this, value); } } }
 	}
 
-	public class Image : MaskableGraphic
-	{
-		public Sprite sprite;
-		public float fillAmount = 1;
-	}
+	public class Image : MaskableGraphic { }
 	public class RawImage : MaskableGraphic
 	{
 		public Texture texture;
@@ -104,8 +94,6 @@ namespace UnityEngine.UI
 
 	public class InputField : Selectable
 	{
-		public class SubmitEvent : UnityEvent<string> { }
-		public SubmitEvent onEndEdit = new SubmitEvent();
 		public int characterLimit;
 		public Text textComponent;
 		string _text = "";

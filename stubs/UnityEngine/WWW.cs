@@ -23,9 +23,6 @@ namespace UnityEngine
 			Task.Run(() => Fetch(target));
 		}
 
-		// True once the request has ended, with success or error.
-		public bool isDone { get { return done; } }
-
 		// The body received ("" until done, and when nothing was received).
 		public string text { get { return done ? body : ""; } }
 
