@@ -48,11 +48,10 @@ public static partial class Levels
 		Obj("spawnInventory1").Tag("spawnInventory").At(10, 0, 20).transform.localScale = new Vector3(20, 1, 20);
 		Obj("spawnCar1").Tag("spawnCar").At(-30, 0, 10).transform.localScale = new Vector3(10, 1, 10);
 		// props: blank boxes on "staticobjects", tagged as DamageMan's bullet debris wants them
-		foreach (var prop in new[] { "crate:prop-wood:0", "barrel:prop-metal:-8", "rock:prop-rock:8" })
-		{
-			var p = prop.Split(':');
-			Obj(p[0], typeof(BoxCollider)).Layer("staticobjects").Tag(p[1]).At(int.Parse(p[2]), 0, -30).With<BoxCollider>(b => { b.size = new Vector3(2, 2, 2); b.center = Vector3.up; });
-		}
+		Action<GameObject> box = p => p.With<BoxCollider>(b => { b.size = new Vector3(2, 2, 2); b.center = Vector3.up; });
+		box(Obj("crate", typeof(BoxCollider)).Layer("staticobjects").Tag("prop-wood").At(0, 0, -30));
+		box(Obj("barrel", typeof(BoxCollider)).Layer("staticobjects").Tag("prop-metal").At(-8, 0, -30));
+		box(Obj("rock", typeof(BoxCollider)).Layer("staticobjects").Tag("prop-rock").At(8, 0, -30));
 		LeaveEmpty.UnionWith(new[] { "WaterTile.reflection", "WaterTile.waterBase", "GameManager.cameraFog", "GameManager.cameraRadar" });
 		var water = Obj("water");
 		var hq = Child(Child(water, "waterHQ"), "waterHQTiles", typeof(PlanarReflection), typeof(WaterBase));

@@ -59,6 +59,7 @@ public class MainLevelTests
 			game.Run("wait 2");
 			Assert.Equal("main", Application.loadedLevelName);
 			Assert.Equal("playing", State);
+			game.Clean();
 		}
 		finally { Settings.PhotonServer = address; listener.Stop(); }
 	}
