@@ -120,7 +120,6 @@ namespace GameServer
 			switch (op) {
 			case "create":
 			case "joinorcreate":
-			case "join":
 			case "joinrandom":
 				Join(c, op, m);
 				break;
@@ -170,7 +169,6 @@ namespace GameServer
 			} else {
 				room = rooms.FirstOrDefault(r => r.App == c.App && r.Name == name);
 				if (room != null && op == "create") fail = "create";
-				else if (room == null && op == "join") fail = "join";
 				else if (room != null && (!room.Open || Full(room))) fail = "join";
 			}
 			if (fail != null) {
