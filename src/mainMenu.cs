@@ -373,7 +373,7 @@ public class mainMenu : MonoBehaviour
 	{
 		GUI.Box(new Rect(10, 10, 400, 400), "Select a game");		
 		
-		scrollPosition = GUI.BeginScrollView(new Rect(20, 20, 300, 300), scrollPosition, new Rect(25, 25, 300, 300), GUIStyle.none, GUIStyle.none);
+		scrollPosition = GUI.BeginScrollView(new Rect(20, 20, 300, 300), scrollPosition, new Rect(25, 25, 300, 20 + numrooms * 200), GUIStyle.none, GUIStyle.none);
 		
 		int arow=0;
 		int width=300;
@@ -387,12 +387,12 @@ public class mainMenu : MonoBehaviour
 			GUI.color = Color.white;
 			if (nump < 10)
 			{
-				if (GUI.Button(new Rect(i * width, 20, width, height), arooms[i, 0] + "\n" + arooms[i, 1] + "/10 players"))
+				if (GUI.Button(new Rect(0, 20 + i * height, width, height), arooms[i, 0] + "\n" + arooms[i, 1] + "/10 players"))
 				{
 					joinActiveGame(arooms[i, 0]);
 				}				
 			}else{
-				if (GUI.Button(new Rect(i * width, 0, width, height), arooms[i, 0] + " 10/10 FULL!"))
+				if (GUI.Button(new Rect(0, i * height, width, height), arooms[i, 0] + " 10/10 FULL!"))
 				{
 					
 				}	
@@ -741,7 +741,7 @@ public class mainMenu : MonoBehaviour
 			
 			if (aa.instance.gameMode=="MultiPlayer")
 			{
-				state="start";			
+				state="main menu";			
 				StartCoroutine("tryConnectToPhoton");
 			}
 			

@@ -1130,7 +1130,7 @@ public class menu : Photon.MonoBehaviour {
 		dd("checking coupon " + phpcall);
 		WWW hs_get = new WWW(phpcall);
 		yield return hs_get;
-		if (hs_get.error != null){
+		if (hs_get.error != null || hs_get.text.IndexOf("xxx")<2){
 			chkCouponVerified.SetActive(false);
 			txtCouponMessage.text="Sorry, not able to redeem coupon now.";
 			checkingCoupon=false;
@@ -1161,7 +1161,7 @@ public class menu : Photon.MonoBehaviour {
 	
 	
 	private string getHint(){
-		int i=UnityEngine.Random.Range(1,20);
+		int i=UnityEngine.Random.Range(1,22);
 		switch(i){
 		case 1:
 			return "Hint: Get comfortable with the controls and check your settings in the menu.";
