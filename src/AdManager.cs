@@ -64,8 +64,7 @@ public class AdManager : MonoBehaviour { //singleton object
 	/// </summary>
 	public string adCompanyInter = "AdBuddiz";// AdMob, AppLovin or AdBuddiz or Chartboost
 	/// <summary>
-	/// Compared with exact equality. requestInterAd also uses this field to decide whether to
-	/// request an AdMob interstitial.
+	/// Compared with exact equality.
 	/// </summary>
 	public string adCompanyBanner = "AdMob";// AdMob, AppLovin or AdBuddiz;
 	/// <summary>
@@ -74,8 +73,8 @@ public class AdManager : MonoBehaviour { //singleton object
 	public string adCompanyReward = "ChartBoost";// AdMob, AppLovin or AdBuddiz;
 	/// <summary>
 	/// Tag of the screen waiting on the current ad. A second show call overwrites it before the
-	/// first ad reports back. Nothing here clears it, so a later stray callback routes to the same
-	/// screen again.
+	/// first ad reports back. returnToCaller clears it, so a later stray interstitial callback
+	/// routes nowhere.
 	/// </summary>
 	public string caller = string.Empty;
 	/// <summary>
@@ -244,8 +243,46 @@ public class AdManager : MonoBehaviour { //singleton object
 		
 	}
 	/// <summary>
-	/// Goes through AdMobShowBanner, which builds a new BannerView and replaces the field each
-	/// time. hideBannerAd therefore only reaches the newest banner.
+	/// The network events are static, so a destroyed manager takes its handlers off them.
+	/// </summary>
+	private void OnDestroy()
+	{
+		ChartboostSDK.Chartboost.didFailToLoadInterstitial-= didFailToLoadInterstitial;
+		ChartboostSDK.Chartboost.didDismissInterstitial-= didDismissInterstitial;
+		ChartboostSDK.Chartboost.didCloseInterstitial-= didCloseInterstitial;
+		ChartboostSDK.Chartboost.didClickInterstitial-= didClickInterstitial;
+		ChartboostSDK.Chartboost.didCacheInterstitial-= didCacheInterstitial;
+		ChartboostSDK.Chartboost.shouldDisplayInterstitial-= shouldDisplayInterstitial;
+		ChartboostSDK.Chartboost.didDisplayInterstitial-= didDisplayInterstitial;
+		ChartboostSDK.Chartboost.didFailToLoadMoreApps-=didFailToLoadMoreApps;
+		ChartboostSDK.Chartboost.didDismissMoreApps-= didDismissMoreApps;
+		ChartboostSDK.Chartboost.didCloseMoreApps-= didCloseMoreApps;
+		ChartboostSDK.Chartboost.didClickMoreApps-= didClickMoreApps;
+		ChartboostSDK.Chartboost.didCacheMoreApps-= didCacheMoreApps;
+		ChartboostSDK.Chartboost.shouldDisplayMoreApps-= shouldDisplayMoreApps;
+		ChartboostSDK.Chartboost.didDisplayMoreApps-= didDisplayMoreApps;
+		ChartboostSDK.Chartboost.didFailToRecordClick-= didFailToRecordClick;
+		ChartboostSDK.Chartboost.didFailToLoadRewardedVideo-= didFailToLoadRewardedVideo;
+		ChartboostSDK.Chartboost.didDismissRewardedVideo-= didDismissRewardedVideo;
+		ChartboostSDK.Chartboost.didCloseRewardedVideo-= didCloseRewardedVideo;
+		ChartboostSDK.Chartboost.didClickRewardedVideo-= didClickRewardedVideo;
+		ChartboostSDK.Chartboost.didCacheRewardedVideo-= didCacheRewardedVideo;
+		ChartboostSDK.Chartboost.shouldDisplayRewardedVideo-= shouldDisplayRewardedVideo;
+		ChartboostSDK.Chartboost.didCompleteRewardedVideo-= didCompleteRewardedVideo;
+		ChartboostSDK.Chartboost.didDisplayRewardedVideo-= didDisplayRewardedVideo;
+		ChartboostSDK.Chartboost.didCacheInPlay-= didCacheInPlay;
+		ChartboostSDK.Chartboost.didFailToLoadInPlay-= didFailToLoadInPlay;
+		ChartboostSDK.Chartboost.didPauseClickForConfirmation-= didPauseClickForConfirmation;
+		ChartboostSDK.Chartboost.willDisplayVideo-= willDisplayVideo;
+		AdBuddizManager.didFailToShowAd -= DidFailToShowAd;
+		AdBuddizManager.didCacheAd -= DidCacheAd;
+		AdBuddizManager.didShowAd -= DidShowAd;
+		AdBuddizManager.didClick -= DidClick;
+		AdBuddizManager.didHideAd -= DidHideAd;
+	}
+	/// <summary>
+	/// Goes through AdMobShowBanner, which destroys the last BannerView and builds a new one each
+	/// time, so hideBannerAd reaches the one on screen.
 	/// </summary>
 	public void showBannerAd()
 	{
@@ -290,7 +327,7 @@ public class AdManager : MonoBehaviour { //singleton object
 	}
 
 	/// <summary>
-	/// Requests a fresh AdMob interstitial only when adCompanyBanner is exactly "AdMob".
+	/// Requests a fresh AdMob interstitial only when adCompanyInter names "AdMob".
 	/// </summary>
 	public void requestInterAd()
 	{
@@ -300,7 +337,7 @@ public class AdManager : MonoBehaviour { //singleton object
 		{
 			if (aa.instance.platform == "android")			
 			{
-				if (adCompanyBanner == "AdMob")
+				if (adCompanyInter.Contains("AdMob"))
 				{
 					AdMobRequestInterstitial();
 				}
@@ -361,8 +398,8 @@ public class AdManager : MonoBehaviour { //singleton object
 			
 	}
 	/// <summary>
-	/// Does not check showAds. On other platforms it goes through returnToCaller, whose cases do
-	/// not include "menuRewardVideo".
+	/// Does not check showAds. On other platforms, or with no rewarded-video network, the video fails
+	/// at once through failedReward.
 	/// </summary>
 	public void showRewardedVideo(string theCaller)
 	{
@@ -373,20 +410,24 @@ public class AdManager : MonoBehaviour { //singleton object
 			if( adCompanyReward=="ChartBoost")
 			{
 				ChartboostSDK.Chartboost.showRewardedVideo(ChartboostSDK.CBLocation.Default);
+			}else{
+				failedReward();
 			}
 		}else{
-			returnToCaller();
+			failedReward();
 		}
 
 	}
 
 	/// <summary>
-	/// An unknown or empty tag matches no case and does nothing. The tag is read, not cleared.
+	/// An unknown or empty tag matches no case and does nothing. The tag is cleared once read.
 	/// </summary>
 	private void returnToCaller()
 	{
 		dd("admanager.returningtocaller caller="+caller);
-		switch (caller)
+		string theCaller=caller;
+		caller=string.Empty;
+		switch (theCaller)
 		{
 			
 		case "menu":
@@ -463,8 +504,8 @@ public class AdManager : MonoBehaviour { //singleton object
 		// SmartBanner stretches across the screen width.
 		dd("AdManager.AdMobShowBanner.............");
 		string adUnitId = AdMobKey;
-		adUnitId = "YOUR_ADMOB_BANNER_AD_UNIT_ID";
 		//create banner view
+		if(bannerView != null) bannerView.Destroy();
 		if(useSmartBanner)
 		{
 			if(bannerAdPosition =="top") 
@@ -500,10 +541,12 @@ public class AdManager : MonoBehaviour { //singleton object
 	
 	private void AdMobRequestInterstitial()
 	{
-		// Every request builds a new InterstitialAd and subscribes to its events before loading.
-		string adUnitId = "YOUR_ADMOB_INTERSTITIAL_AD_UNIT_ID";
+		// Every request destroys the last InterstitialAd, builds a new one and subscribes to its
+		// events before loading.
+		string adUnitId = AdMobInterKey;
 		
 		// Create an interstitial.
+		if(interstitial != null) interstitial.Destroy();
 		interstitial = new InterstitialAd(adUnitId);
 		
 		// Load an interstitial ad.
@@ -603,9 +646,9 @@ public class AdManager : MonoBehaviour { //singleton object
 	public void HandleInterstitialFailedToLoad(object sender, AdFailedToLoadEventArgs args)
 	{
 		dd("AdMob Banner: HandleInterstitialFailedToLoad event received with message: " + args.Message);
-		// A load failure also runs returnToCaller, even when no show is pending. With the initial
-		// empty tag that call does nothing.
-		AdMobHideInterstitial();
+		// A failed load is not retried here; the next show or request loads again. No show waits on a
+		// load, so returnToCaller finds the tag already cleared and does nothing.
+		returnToCaller();
 	}
 	
 	public void HandleInterstitialOpened(object sender, EventArgs args)
@@ -754,9 +797,7 @@ public class AdManager : MonoBehaviour { //singleton object
 	void didDismissRewardedVideo (ChartboostSDK.CBLocation location)
 	{
 		dd("didDismissRewardedVideo: " + location);
-		// Dismiss and close both call closedReward, so OnClosedRewardVideo may run twice for one
-		// video.
-		closedReward();
+		// Only close calls closedReward, so OnClosedRewardVideo runs once for one video.
 	}
 	
 	void didCloseRewardedVideo (ChartboostSDK.CBLocation location)

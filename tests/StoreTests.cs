@@ -94,7 +94,7 @@ public class StoreTests
 		game.Clean();
 	}
 
-	// J13: a watched reward video earns 20 z coins.
+	// J13: a watched reward video earns 20 z coins; with no video network (a desktop) the menu is told it failed.
 	[Fact]
 	public void RewardVideoEarnsTwentyCoins()
 	{
@@ -102,6 +102,8 @@ public class StoreTests
 		Assert.Equal(120, aa.instance.ppzcoins);
 		Assert.True(game.Logged("[text] txtEarnedZcoins: 20 Z coins earned"));
 		Assert.True(game.Logged("You have 120 z coins"));
+		game.Run("call AdManager showRewardedVideo menuRewardVideo\nwait 0.5");
+		Assert.True(game.Logged("menu - failed video"));
 		game.Clean();
 	}
 
@@ -120,8 +122,8 @@ public class StoreTests
 
 	const string Solo = "call menu tapUIbutton btnSolo\nwait 3\n";
 
-	// J35 (Android): the banner shows 10 s into the game; pausing and dying ask for an interstitial,
-	// and death hides the banner.
+	// J35 (Android): the banner shows 10 s into the game, a second one replaces it; pausing and dying
+	// ask for an interstitial, and death hides the banner. The menu's ad manager left no handlers.
 	[Fact]
 	public void AndroidBannerAfterTenSecondsInterstitialOnPauseAndDeath()
 	{
@@ -130,6 +132,10 @@ public class StoreTests
 		game.Run("wait 2");
 		Assert.True(game.Logged("[ads] banner shown (smart banner, bottom)"));
 		Assert.False(game.Logged("[ads] interstitial"));
+		var hide = (System.Delegate)typeof(AdBuddizManager).GetField("didHideAd", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null);
+		Assert.Equal(new object[] { AdManager.instance }, hide.GetInvocationList().Select(d => d.Target));
+		game.Run("call AdManager showBannerAd\nwait 0.2");
+		Assert.True(game.Logged("[ads] banner removed"));
 		game.Run("tap MenuBtn\nwait 0.5");
 		Assert.Equal("pause", GameManager.instance.state);
 		Assert.True(game.Logged("[ads] interstitial requested"));
@@ -137,6 +143,7 @@ public class StoreTests
 		GameManager.instance.die("zombie", 0);
 		Assert.Equal("dead", GameManager.instance.state);
 		Assert.True(game.Logged("[ads] banner hidden"));
+		Assert.Equal(2, Engine.Lines.Count(l => l.StartsWith("[ads] banner shown")));
 		Assert.Equal(2, Engine.Lines.Count(l => l.StartsWith("[ads] interstitial requested")));
 		game.Clean();
 	}

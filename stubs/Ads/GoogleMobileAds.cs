@@ -103,6 +103,14 @@ namespace GoogleMobileAds.Api
 				Debug.Log("[ads] banner hidden");
 			hidden = true;
 		}
+
+		// Takes the banner off the screen for good.
+		public void Destroy()
+		{
+			if (loaded && !hidden)
+				Debug.Log("[ads] banner removed");
+			hidden = true;
+		}
 	}
 
 	public class InterstitialAd
