@@ -319,16 +319,16 @@ public class DamageMan : Photon.MonoBehaviour {
                         Vector3 position1 = victimGO.GetComponent<ZombieProps>().bloodSplatPoint.position;
                         showBloodSpurtZombie(position1);
                         photonView.RPC("rpc_showBloodSpurtZombie", PhotonTargets.Others, position1);
+                        if (aa.instance.ppturd == 1)
+                        {
+                            weaponPower = 5;
+                        }
                         if (victimGO.GetComponent<ZombieProps>().health - weaponPower <= 0)
                         {
                             photonView.RPC("rpc_playSound", PhotonTargets.All, "zombiegothit", contactPoint);
                         }
                         else {
                             photonView.RPC("rpc_playSound", PhotonTargets.All, "meleeHit", contactPoint);
-                        }
-                        if (aa.instance.ppturd == 1)
-                        {
-                            weaponPower = 5;
                         }
                         ZombieManager.instance.registerHit(weaponType, weaponModel, weaponPower, ownerID, ownerType, victimGO.name, mag);
                         return;
@@ -421,7 +421,7 @@ public class DamageMan : Photon.MonoBehaviour {
     {
         PSbulletDebris.transform.position = pos;
         PSbulletDebris.Play();
-        decalBulletHole.transform.position = pos + Vector3.forward * 0.001f;
+        decalBulletHole.transform.position = pos + hitnormal * 0.001f;
         decalBulletHole.transform.rotation = Quaternion.FromToRotation(Vector3.up, hitnormal);
     }
 

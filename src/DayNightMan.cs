@@ -98,7 +98,7 @@ public class DayNightMan : Photon.MonoBehaviour {
         {
             num1 = UnityEngine.Random.Range(19f, 24f);
         }
-        else if (num > 90)
+        else if (num > 80)
         {
             num1 = UnityEngine.Random.Range(0f, 5f);
         }
@@ -114,7 +114,6 @@ public class DayNightMan : Photon.MonoBehaviour {
         {
             num1 = UnityEngine.Random.Range(7f, 15.5f);
         }
-        num1 = 12f;
         tod = num1;
         m_uSkyManager.Timeline = num1;
     }

@@ -529,7 +529,6 @@ public class GameManager : MonoBehaviour {
 		} else {
 
 			yield return new WaitForSeconds (1);
-			waitforinv ++;
 			StartCoroutine ("waitForInventory");
 		}
 		
@@ -813,8 +812,8 @@ public class GameManager : MonoBehaviour {
 				
 				if (pos) {
 					Vector3 p = SpawnMan.instance.spawnPlayerPosition ();
-					tr.position = p;
 					p.y += 4;
+					tr.position = p;
 					tr.Rotate (0, UnityEngine.Random.Range (-180, 180), 0);
 
 
@@ -1876,9 +1875,11 @@ public class GameManager : MonoBehaviour {
 			}
 			if (InvManager.instance.currentHandItem == null) {
 				dd ("XXXXXXXXXXXXXXX ERROR currentHanditem null? firepoint?");
+				return;
 			}
 			if (InvManager.instance.currentHandItem.GetComponent<ItemProps>().firepoint == null) {
 				dd ("XXXXXXXXXXXXXXX ERROR currentHanditem firepoint?");
+				return;
 			}
 			Transform gunFirePoint = InvManager.instance.currentHandItem.GetComponent<ItemProps>().firepoint.transform;
 			DamageMan.instance.gunSmokeAndSound(holdItemGroup, gunFirePoint.position);
@@ -2070,7 +2071,7 @@ public class GameManager : MonoBehaviour {
 			player.transform.position = VehicleMan.instance.getOutPositionPassenger(currentCarNumber);
 		}
 		Quaternion qq = Quaternion.identity;
-		qq.y = VehicleMan.instance.cars [currentCarNumber].transform.rotation.y;
+		qq = Quaternion.Euler (0, VehicleMan.instance.cars [currentCarNumber].transform.eulerAngles.y, 0);
 		player.transform.rotation = qq;
 		switchCamera ("thirdperson");
 		if (currentDriveState=="driving") {

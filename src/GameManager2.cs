@@ -337,11 +337,11 @@ public class GameManager2: MonoBehaviour
 		}
 		
 		// ESCAPE
-		if(Input.GetKey(KeyCode.Escape)){
+		if(Input.GetKeyUp(KeyCode.Escape)){
 			pressEscape();		
 		}
 		
-		if(Input.GetKey(KeyCode.Menu)){
+		if(Input.GetKeyUp(KeyCode.Menu)){
 			pressMenu();
 		}
 		
@@ -549,7 +549,7 @@ public class GameManager2: MonoBehaviour
 				
 				haveZombies=true;
 								
-				if(GameManager.instance.showZombies){
+				if(showZombies){
 					ZombieManager.instance.initZombiesMaster();
 				}else{
 					OnGotZombies();
@@ -1670,7 +1670,7 @@ private void exitGame(){
 				setgameState("playing");
 			}
 			
-			if(buttonname=="rotateBtn"){
+			else if(buttonname=="rotateBtn"){
 				hud.instance.rotatePlayer();
 			}else{
 				InvManager.instance.processBtn(thebuttonGO);
@@ -2027,7 +2027,7 @@ private void exitGame(){
 
 				if(!didTapButton){
 					
-					checkTapInventory(Input.mousePosition);
+					checkTapInventory(t.position);
 				}
 				
 
@@ -2395,10 +2395,12 @@ private void exitGame(){
 			
 			if(InvManager.instance.currentHandItem == null){
 				dd ("XXXXXXXXXXXXXXX ERROR currentHanditem null? firepoint?");
+				return;
 			}
 			
 			if(InvManager.instance.currentHandItem.GetComponent<ItemProps>().firepoint == null){
 				dd ("XXXXXXXXXXXXXXX ERROR currentHanditem firepoint?");
+				return;
 			}
 			
 			Transform firepoint = InvManager.instance.currentHandItem.GetComponent<ItemProps>().firepoint.transform;
@@ -2671,7 +2673,7 @@ public void die(string killerType, int killerID) {
 		}
 
 		Quaternion newr = Quaternion.identity;
-		newr.y= VehicleMan.instance.cars[currentCarNumber].transform.rotation.y;
+		newr= Quaternion.Euler(0, VehicleMan.instance.cars[currentCarNumber].transform.eulerAngles.y, 0);
 		player.transform.rotation=newr;
 		
 		switchCamera("thirdperson");

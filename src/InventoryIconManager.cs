@@ -15,7 +15,8 @@ public class InventoryIconManager : MonoBehaviour {
 		hicons = new Hashtable (64);
 		allChildren = this.transform.GetComponentsInChildren<Transform> ();
 		foreach (Transform child in allChildren) {
-			string firstpart = child.gameObject.name.Substring (0, 4);
+			if (child.gameObject.GetComponent<Renderer>() == null) continue;
+			string firstpart = child.gameObject.name.PadRight (4).Substring (0, 4);
 			if ("head,face,tops,legs,feet,hand".Contains (firstpart)) {
 				hicons [child.gameObject.name] = child.gameObject;
 				child.gameObject.GetComponent<Renderer>().enabled=false;
@@ -32,6 +33,7 @@ public class InventoryIconManager : MonoBehaviour {
 
 	void hideAllIcons(){
 		foreach (Transform child in allChildren) {
+			if (child.gameObject.GetComponent<Renderer>() == null) continue;
 			if (child.gameObject.name!=(this.gameObject.name)){
 				child.gameObject.GetComponent<Renderer>().enabled=false;
 			}

@@ -668,7 +668,7 @@ public class LocalPlayerMove : MonoBehaviour
 		
 		
 				if (moveforwardreverse == 0f && strafeleftright == 0f && turnleftright != 0f) {
-						if (turnleftright > 0f) {
+						if (turnleftright < 0f) {
 								if (!jumping) {
 										animate ("turnleft");
 								}

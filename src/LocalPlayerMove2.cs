@@ -744,7 +744,7 @@ public class LocalPlayerMove2 : MonoBehaviour
 
 		if ((moveforwardreverse == 0) && (strafeleftright == 0) && (turnleftright != 0))
 		{
-			if (turnleftright > 0)
+			if (turnleftright < 0)
 			{
 				// turn left
 				if (!jumping)

@@ -228,6 +228,7 @@ public class PlayerAnimations : MonoBehaviour
 			break;
 			
 		case "hit":
+			playerAnimations [hitAnimation.name].layer = 2;
 			playerAnimations.CrossFade (hitAnimation.name);
 			currentAnimState = 6;
 			break;
@@ -264,6 +265,7 @@ public class PlayerAnimations : MonoBehaviour
 			break;
 			
 		case "holdRifle":
+			playerAnimations [holdRifleAnimation.name].layer = 2;
 			playerAnimations.CrossFade (holdRifleAnimation.name);
 			currentAnimState = 13;
 			break;
@@ -465,7 +467,7 @@ public class PlayerAnimations : MonoBehaviour
 	public bool isAnimPlaying (string thename)
 	{
 		
-		bool b = anim.IsPlaying(punchLeftAnimation.name);
+		bool b = anim.IsPlaying(thename);
 		 return b;
 	}
 }

@@ -375,7 +375,7 @@ public class SoundManager : MonoBehaviour {
 			source.Play();
 		
 			if(loop == false) {
-				Destroy(go, source.clip != null ? source.clip.length : 0f);
+				Destroy(go, source.clip != null ? source.clip.length / newpitch : 0f);
 			}
 
 	}

@@ -145,6 +145,9 @@ public class VehicleMan : Photon.MonoBehaviour {
 			dd ("rpc_updateNewPlayers...playerID" + pid + " I got player driver states from master client");
 			carplayers[0] = p0;
 			carplayers[1] = p1;
+			carplayers[2] = p2;
+			carplayers[3] = p3;
+			carplayers[4] = p4;
 			cars[0].position = p0pos;
 			cars[1].position = p1pos;
 			cars[0].rotation = p0rot;

@@ -1,7 +1,7 @@
 /*
- * Watches the locally owned player during play and flags it for repositioning when its height
- * leaves the range -3 to 250, after a ten-second grace period from start. repos moves the player
- * to a spawn point raised five units and zeroes the shared stick inputs in GameManager.
+ * Watches the locally owned player during play and repositions it when its height leaves the
+ * range -3 to 250, after a ten-second grace period from start. repos waits a frame, then moves the
+ * player to a spawn point raised five units and zeroes the shared stick inputs in GameManager.
  */
 using UnityEngine;
 using System.Collections;
@@ -52,6 +52,7 @@ public class playerBounds : MonoBehaviour {
 						{
 							print ("a...REPOS");
 							repositioning = true;
+							StartCoroutine (repos());
 						}
 					}	
 				}	
@@ -59,10 +60,10 @@ public class playerBounds : MonoBehaviour {
 		}
 	}
 
-	void repos()
+	IEnumerator repos()
 	{
 		print (">>>>>>>>>> REPOSITION <<<<<<<<<<<<");
-		StartCoroutine (waitOneFrame());
+		yield return StartCoroutine (waitOneFrame());
 
 		Vector3 rs = SpawnMan.instance.spawnPlayerPosition ();
 		rs.y += 5;
@@ -73,9 +74,10 @@ public class playerBounds : MonoBehaviour {
 		GameManager.instance.righthorz = 0;
 		GameManager.instance.rightvert = 0;
 
-		StartCoroutine (waitOneFrame());
+		yield return StartCoroutine (waitOneFrame());
 
 		print ("tr.y="+tr.position.y);
+		repositioning = false;
 
 	} // end repos
 

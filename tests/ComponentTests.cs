@@ -42,7 +42,7 @@ public class ComponentTests
 		game.Clean();
 	}
 
-	// The start icon shows alone: the others are hidden.
+	// The start icon shows alone: the others are hidden, also in a set with a short name and an empty group.
 	[Fact]
 	public void IconsShowTheStartIconAlone()
 	{
@@ -50,6 +50,19 @@ public class ComponentTests
 		Assert.True(GameRun.Comp<Renderer>("handGun").enabled);
 		Assert.False(GameRun.Comp<Renderer>("headCap").enabled);
 		Assert.Equal("handGun", GameRun.Member("icons", "InventoryIconManager", "currentIcon"));
+		StandIn.Engine.Build(() =>
+		{
+			var set = new GameObject("set", typeof(InventoryIconManager));
+			set.GetComponent<InventoryIconManager>().startIcon = "headHat";
+			new GameObject("bag", typeof(MeshRenderer)).transform.SetParent(set.transform, false);
+			var group = new GameObject("group");
+			group.transform.SetParent(set.transform, false);
+			new GameObject("headHat", typeof(MeshRenderer)).transform.SetParent(group.transform, false);
+		});
+		game.Run("wait 0.1");
+		Assert.Equal("headHat", GameRun.Member("set", "InventoryIconManager", "currentIcon"));
+		Assert.True(GameRun.Comp<Renderer>("headHat").enabled);
+		Assert.False(GameRun.Comp<Renderer>("bag").enabled);
 		game.Clean();
 	}
 

@@ -15,6 +15,7 @@ public class MainLevelTests
 	static GameObject Go(string name) { return GameRun.Comp<Transform>(name).gameObject; }
 	static string State { get { return GameManager.instance.state; } }
 	static Transform Player { get { return GameObject.Find("playerID1").transform; } }
+	static bool AtSpawn(Vector3 p) { return GameObject.FindGameObjectsWithTag("spawnPlayer").Any(s => Math.Abs(s.transform.position.x - p.x) <= 11 && Math.Abs(s.transform.position.z - p.z) <= 11); }
 
 	// A run with these saved settings (PlayerPrefs file lines "i<TAB>key<TAB>value").
 	static GameRun WithPrefs(params string[] ints)
@@ -32,8 +33,7 @@ public class MainLevelTests
 		var game = new GameRun().Run(Solo);
 		Assert.Equal("main", Application.loadedLevelName);
 		Assert.True(PhotonNetwork.offlineMode && PhotonNetwork.isMasterClient);
-		var p = Player.position;
-		Assert.Contains(GameObject.FindGameObjectsWithTag("spawnPlayer"), s => Math.Abs(s.transform.position.x - p.x) <= 11 && Math.Abs(s.transform.position.z - p.z) <= 11);
+		Assert.True(AtSpawn(Player.position));
 		Assert.Equal("playing", State);
 		Assert.False(Go("hudLoading").activeSelf);
 		Assert.True(Go("InventoryBtn").activeSelf);
@@ -133,8 +133,8 @@ public class MainLevelTests
 		game.Clean();
 	}
 
-	// J21: walk, turn and look with their animations, jump and fall back to the ground, and the
-	// terrain snap after a long drop.
+	// J21: walk, turn and look with their animations, jump and fall back to the ground, the
+	// terrain snap after a long drop, and back to a spawn point each time it falls out of bounds.
 	[Fact]
 	public void PlayerWalksTurnsLooksAndJumps()
 	{
@@ -147,7 +147,7 @@ public class MainLevelTests
 		Assert.NotEqual(yaw, Player.eulerAngles.y);
 		Assert.Equal(70, Player.GetComponent<LocalPlayerMove>().currentXRotation);
 		game.Run("axis Vertical 0\naxis LookUpDown 0\nwait 0.1");
-		Assert.True(anim.IsPlaying("turnLeft"));
+		Assert.True(anim.IsPlaying("turnRight"));
 		game.Run("axis TurnLeftRight 0\ntap JumpBtn\nwait 0.2");
 		Assert.True(Player.position.y > 0.5f);
 		Assert.True(anim.IsPlaying("jumpPose"));
@@ -156,6 +156,12 @@ public class MainLevelTests
 		Player.position += new Vector3(0, 60, 0);
 		game.Run("wait 0.04");
 		Assert.InRange(Player.position.y, 0.5f, 1.1f);
+		game.Run("wait 8");
+		for (int i = 0; i < 2; i++)
+		{
+			game.Run("move playerID1 300 -10 300\nwait 1");
+			Assert.True(AtSpawn(Player.position));
+		}
 		game.Clean();
 	}
 
@@ -181,13 +187,17 @@ public class MainLevelTests
 		game.Clean();
 	}
 
-	// J32: the time of day advances faster at night and wraps at midnight; the sky follows it.
+	// J32: the master starts the day at a random time; the time of day advances faster at night
+	// and wraps at midnight; the sky follows it.
 	[Fact]
 	public void DayNightAdvances()
 	{
 		var game = new GameRun().Run(Solo);
 		var day = GameRun.Comp<DayNightMan>("DayNightMan");
 		var sky = GameRun.Comp<uSkyManager>("uSky");
+		var starts = Enumerable.Range(0, 10).Select(i => { day.setRandomTime(); return sky.Timeline; }).ToList();
+		Assert.True(starts.Distinct().Count() > 1);
+		day.tod = 12;
 		float t = day.tod;
 		game.Run("wait 10");
 		Assert.Equal(t + 0.2f, day.tod, 2);
