@@ -206,14 +206,7 @@ public class ZombieManager : Photon.MonoBehaviour
 				//only give counts for attackers playerID
 				if (ownerType=="player")
 				{
-					PhotonPlayer pp = PhotonPlayer.Find(ownerID);
-					
-					if (PhotonNetwork.player == pp)
-					{
-						aa.instance.ppzkills++;
-						aa.instance.ppzcoins++;
-						hud.instance.showzcoins();
-					}
+					photonView.RPC ("rpc_allocateZkills", PhotonTargets.All, ownerID);
 				}
 				
 				
@@ -246,6 +239,17 @@ public class ZombieManager : Photon.MonoBehaviour
 				photonView.RPC ("killZombie",PhotonTargets.All,new object[]{thez.transform.position,thez.transform.rotation,zombiename,hitType,mag,force,rdname});
 				
 			}
+		}
+	}
+
+	[RPC]
+	void rpc_allocateZkills(int ownerID)
+	{
+		if (PhotonNetwork.player.ID == ownerID)
+		{
+			aa.instance.ppzkills++;
+			aa.instance.ppzcoins++;
+			hud.instance.showzcoins();
 		}
 	}
 
@@ -344,7 +348,7 @@ public class ZombieManager : Photon.MonoBehaviour
 		{
 			zz.transform.Find ("Armature").GetComponent<Rigidbody>().AddExplosionForce(5000,zz.transform.position,3,1);
 		}
-		if (hitType == "carHit") 
+		if (hitType == "carHit" || hitType == "meleeHit") 
 		{
 			
 			zz.transform.Find ("Armature").GetComponent<Rigidbody>().AddForce(force,ForceMode.Impulse);

@@ -18,7 +18,7 @@ public class ZombieProps : MonoBehaviour {
 	public void takeHit(int hitAmount)
 	{
 		health -= hitAmount;
-		if (health < 0)
+		if (health <= 0)
 		{
 			health=0;
 			state="dead";

@@ -87,7 +87,9 @@ public class zombieAI : MonoBehaviour
 
 		if (!localPlayer) {
 			localPlayer = GameObject.Find ("playerID1"); // NPC played zombie (assuming same level testing)
-			targetPos = localPlayer.transform.position;
+			if (localPlayer) {
+				targetPos = localPlayer.transform.position;
+			}
 		}
 
 		state = "roaming";
@@ -139,8 +141,9 @@ public class zombieAI : MonoBehaviour
 				
 					marker.transform.position = markerNP;
 					state = "avoiding";
+					timeAvoidCount = Time.time + timeAvoid;
 				}
-				else
+				else if (localPlayer)
 				{
 					targetPos  = localPlayer.transform.position;
 				}

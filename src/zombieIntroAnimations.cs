@@ -22,7 +22,7 @@ public class zombieIntroAnimations : MonoBehaviour {
 
 		if (moveit) {
 		
-			transform.Translate(-transform.forward * speed * Time.deltaTime);
+			transform.Translate(-transform.forward * speed * Time.deltaTime, Space.World);
 		}
 	}
 

@@ -304,7 +304,7 @@ public class zombieNav : Photon.MonoBehaviour {
 		dest = ddest;
 
 		if(agent) {
-			if(state == "wait for master") {
+			if(state == "wait") {
 				skin.enabled = true;
 			}
 
@@ -621,6 +621,7 @@ public class zombieNav : Photon.MonoBehaviour {
 		soundAttack1.Stop();
 		soundChase1.Stop();
 		soundAttackShort.Stop();
+		soundEat.Stop();
 	}
 
 	void animate(string theanimation) {
@@ -662,7 +663,7 @@ public class zombieNav : Photon.MonoBehaviour {
 		tempLocalPosition.y = 0;
 		tempWaypointPosition = waypoints[cwaypoint].position;
 		tempWaypointPosition.y = 0;
-		if(Vector3.Distance(tempLocalPosition, tempWaypointPosition) <= minWaypointDistance) {
+		if(Vector3.Distance(tempLocalPosition, tempWaypointPosition) <= minWaypointDistance + agent.stoppingDistance) {
 			int x = cwaypoint;
 			while(true) {
 				cwaypoint = getRandomWayPoint(); // don't get same waypoint we are already on
@@ -707,6 +708,7 @@ public class zombieNav : Photon.MonoBehaviour {
 		closestPlayerDist = 1000;
 		closestDeadPlayerDist = 1000;
 		closestDeadZombieDist = 1000;
+		countPlayers = 0;
 		players = GameObject.FindGameObjectsWithTag("Player");
 		float closestDist = 100000f;	
 		foreach (GameObject plyr in players) {
@@ -795,10 +797,22 @@ public class zombieNav : Photon.MonoBehaviour {
 				}
 			} else if(ttype == 2) {
 				GameObject dplayer = GameObject.Find(cname);
-				ttarg= dplayer.transform;
+				if(dplayer) {
+					ttarg= dplayer.transform;
+				} else {
+					ttarg = waypoints[xwaypoint];
+					cwaypoint = xwaypoint;
+					ttype = 0;
+				}
 			} else if(ttype == 3) {
 				GameObject dzombie = GameObject.Find(cname);
-				ttarg= dzombie.transform;
+				if(dzombie) {
+					ttarg= dzombie.transform;
+				} else {
+					ttarg = waypoints[xwaypoint];
+					cwaypoint = xwaypoint;
+					ttype = 0;
+				}
 			}
 
 			transform.position = cpos;

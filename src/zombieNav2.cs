@@ -315,7 +315,7 @@ public class zombieNav2 : Photon.MonoBehaviour
 		dd("rpc_sendDest got state="+dstate);
 		dest = ddest;
 		if (agent) {
-			if(state=="wait for master") skin.enabled=true;
+			if(state=="wait") skin.enabled=true;
 			agent.SetDestination(dest);
 
 			if (!PhotonNetwork.isMasterClient) {
@@ -643,7 +643,7 @@ public class zombieNav2 : Photon.MonoBehaviour
 			tempWaypointPosition = waypoints [cwaypoint].position;
 			tempWaypointPosition.y = 0;
 
-			if (Vector3.Distance (tempLocalPosition, tempWaypointPosition) <= minWaypointDistance) {
+			if (Vector3.Distance (tempLocalPosition, tempWaypointPosition) <= minWaypointDistance + agent.stoppingDistance) {
 				if (cwaypoint == maxWaypoint) {
 					cwaypoint = 0;
 				}else{cwaypoint++;}
@@ -696,6 +696,7 @@ public class zombieNav2 : Photon.MonoBehaviour
 		closestDeadZombieDist = 1000;
 
 		// check for player
+		countPlayers = 0;
 		players = GameObject.FindGameObjectsWithTag("Player");
 		float dist=100000;
 
@@ -1043,24 +1044,24 @@ void Update ()
 			}
 
 			if (closestPlayerDist < chaseDistance) {
-				ztargettype = 1;
-				ztarget = closestPlayer;
+				ttype = 1;
+				ttarg = closestPlayer;
 			} else if (closestDeadPlayerDist < chaseDistance) {
-				ztargettype = 2;
-				ztarget = closestDeadPlayer;
+				ttype = 2;
+				ttarg = closestDeadPlayer;
 			} else if (closestDeadZombieDist < chaseDistance) {
 				if(ignoringDeadZombies) {
 					checkWaypoint();
-					ztarget = waypoints[zwaypointnumber];
-					ztargettype=0;
+					ttarg = waypoints[cwaypoint];
+					ttype=0;
 				} else {
-					ztargettype = 3;
-					ztarget = closestDeadZombie;
+					ttype = 3;
+					ttarg = closestDeadZombie;
 				}
 
 			} else {
 				checkWaypoint();
-				ztarget = waypoints[zwaypointnumber];
+				ttarg = waypoints[cwaypoint];
 				ttype = 0;
 			}
 

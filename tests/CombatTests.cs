@@ -155,8 +155,9 @@ public class CombatTests
 		game.Clean();
 	}
 
-	// J28: zombies wander, chase a near player, die of two shots (kill and coin credited, ragdoll
-	// pushed) and come back at a waypoint 5-10 s later.
+	// J28: zombies wander from waypoint to waypoint, chase a near player, die of two shots (kill and
+	// coin credited, ragdoll pushed) and come back at a waypoint 5-10 s later; a hit of all its
+	// health leaves a zombie dead.
 	[Fact]
 	public void ZombiesChaseDieAndRespawn()
 	{
@@ -167,6 +168,10 @@ public class CombatTests
 		game.Run("wait 1");
 		Assert.Equal("walk", nav.state);
 		Assert.NotEqual(was, z.transform.position);
+		var wp = (Transform)Runner.Member(nav, "ttarg");
+		z.transform.position = wp.position + Vector3.right;
+		game.Run("wait 3");
+		Assert.True(Vector3.Distance(z.transform.position, wp.position) > 1);
 		z.transform.position = Player.position + Player.forward * 8;
 		game.Run("wait 0.1");
 		Assert.Equal("chaseplayer", nav.state);
@@ -182,6 +187,8 @@ public class CombatTests
 		game.Run("wait 10.2");
 		Assert.Equal("walk", nav.state);
 		Assert.InRange(Vector3.Distance(z.transform.position, new Vector3(0, 0, 60)), 0, 12);
+		z.takeHit(z.health);
+		Assert.Equal("dead", z.state);
 		game.Clean();
 	}
 
@@ -260,18 +267,22 @@ public class CombatPhotonTests : PhotonRun
 	}
 
 	// J28 online: the master's zombies walk here too; this player's two gunshot hits (as fireGun hands
-	// a ray's hit to DamageMan) go to the master, whose kill puts the zombie down here with its ragdoll.
+	// a ray's hit to DamageMan) go to the master, whose kill puts the zombie down here with its ragdoll
+	// and credits this player with the kill and the coin.
 	[Fact]
 	public void ZombieKilledThroughTheMaster()
 	{
 		var game = Join();
 		var nav = GameRun.Comp<zombieNav>("zombieztownMale0");
 		Until(() => nav.state == "walk");
+		int kills = aa.instance.ppzkills, coins = aa.instance.ppzcoins;
 		for (int i = 0; i < 2; i++)
 			DamageMan.instance.hit("gun", "hand-gunak47", 550, nav.transform.position, PhotonNetwork.player.ID, "player", nav.gameObject, nav.transform.position, Vector3.back, 0);
 		Assert.Equal("walk", nav.state);
 		Until(() => nav.state == "dead");
 		Assert.Single(GameObject.FindGameObjectsWithTag("zombieRDmale"), rd => rd.activeSelf);
+		Assert.Equal(kills + 1, aa.instance.ppzkills);
+		Assert.Equal(coins + 1, aa.instance.ppzcoins);
 		game.Clean();
 	}
 }

@@ -11,7 +11,8 @@ public class ComponentTests
 
 	static GameObject Go(string name) { return Runner.Find(name); }
 
-	// The menu's intro zombie walks and stops, its animation too, at the stopper.
+	// The menu's intro zombie walks and stops, its animation too, at the stopper; turned, it walks
+	// the way it faces then.
 	[Fact]
 	public void IntroZombieWalksUntilItsStopper()
 	{
@@ -23,6 +24,11 @@ public class ComponentTests
 		Assert.False(z.moveit);
 		Assert.False(z.GetComponent<Animation>().isPlaying);
 		Assert.InRange(z.transform.position.z, 2, 4);
+		var at = z.transform.position;
+		z.transform.rotation = Quaternion.Euler(0, 90, 0);
+		z.moveit = true;
+		game.Run("wait 0.5");
+		Assert.True(Vector3.Distance(at + Vector3.left * 2, z.transform.position) < 0.1f);
 		game.Clean();
 	}
 
@@ -125,24 +131,41 @@ public class ComponentTests
 		game.Clean();
 	}
 
-	// zombieAI goes round the wall to "playerID1", stops by it, and dies at zero health.
+	// zombieAI goes round the wall to "playerID1", steering for the avoid time, stops by it, and
+	// dies at zero health.
 	[Fact]
 	public void ZombieChasesPlayerAroundWallAndDies()
 	{
 		var game = Components("call zombie init");
 		var z = Go("zombie").transform;
+		z.GetComponent<zombieAI>().timeAvoid = 0.5f;
 		var wall = GameRun.Comp<BoxCollider>("wall").bounds;
+		int avoiding = 0, longest = 0;
 		for (int i = 0; i < 500; i++)
 		{
 			game.Runner.Frame();
 			Assert.False(wall.Contains(z.position));
+			avoiding = "avoiding".Equals(GameRun.Member("zombie", "zombieAI", "state")) ? avoiding + 1 : 0;
+			longest = System.Math.Max(longest, avoiding);
 		}
+		Assert.True(longest > 1);
 		Assert.InRange(Vector3.Distance(z.position, Go("playerID1").transform.position), 1, 2.5f);
 		game.Run("call zombie reduceHealth 60");
 		Assert.True(z.GetComponent<Rigidbody>().isKinematic);
 		game.Run("call zombie reduceHealth 60\ncall zombie reduceHealth 60");
 		Assert.False(z.GetComponent<Rigidbody>().isKinematic);
 		Assert.Equal(-20, GameRun.Member("zombie", "zombieAI", "health"));
+		game.Clean();
+	}
+
+	// Without a "playerID1", zombieAI still starts roaming.
+	[Fact]
+	public void ZombieRoamsWithoutAPlayer()
+	{
+		var game = Components();
+		Go("playerID1").name = "gone";
+		game.Run("call zombie init\nwait 1");
+		Assert.NotEqual(new Vector3(50, 1, 0), Go("zombie").transform.position);
 		game.Clean();
 	}
 
