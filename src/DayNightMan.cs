@@ -40,7 +40,7 @@ public class DayNightMan : Photon.MonoBehaviour {
         }
     }
 
-    void Start()
+    void Awake()
     {
         soundSources = GetComponents<AudioSource>();
         m_uSkyManager.Timeline = startTime;
