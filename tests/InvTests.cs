@@ -9,12 +9,13 @@ public class InvTests
 
 	static string[] Slots() { return (string[])GameRun.Member("InvManager", "InvManager", "slots"); }
 
-	// A world item of that group brought within reach in front of the player (as if walked to).
-	static GameObject Near(string group)
+	// A world item (a host object name) brought within reach just before the camera (as if walked to),
+	// where no other item lying in the world can come between.
+	static GameObject Near(string name)
 	{
-		var p = GameObject.Find("playerID1").transform;
-		var item = Runner.Find(group + ":*");
-		item.transform.position = p.position + p.forward * 3 + Vector3.up;
+		var cam = GameManager.instance.cameraMain.transform;
+		var item = Runner.Find(name);
+		item.transform.position = cam.position + cam.forward * 2;
 		return item;
 	}
 
@@ -25,9 +26,9 @@ public class InvTests
 	{
 		var game = new GameRun().Run(Solo);
 		Assert.Equal(29, Object.FindObjectsOfType<ItemProps>().Count(i => i.gameObject.activeSelf));
-		var top = Near("tops-jacket");
+		var top = Near("tops-jacket:*");
 		game.Run("tap tops-jacket:*");
-		var gun = Near("hand-gun");
+		var gun = Near("hand-gun:*");
 		game.Run("tap hand-gun:*");
 		Assert.False(top.activeSelf || gun.activeSelf);
 		game.Run("tap InventoryBtn\ntap btnSlot1\ntap btnUse\ntap btnSlot2\ntap btnUse\ntap closeInventoryBtn\ntap FireGun");
@@ -75,7 +76,7 @@ public class InvTests
 		aa.instance.ppinvs[1] = "foodmeds-medkit:m";
 		aa.instance.ppinvTops = "tops-jacket:j";
 		game.Run(Solo);
-		var cap = Near("head-cap");
+		var cap = Near("head-cap:*");
 		game.Run("tap head-cap:*\ntap InventoryBtn\ntap btnTops\ntap btnUse");
 		Assert.True(cap.activeSelf);
 		Assert.Equal("tops-jacket:j", Slots()[18]);
@@ -88,6 +89,8 @@ public class InvTests
 		Assert.Equal("", Slots()[1] + Slots()[2]);
 		var dropped = GameObject.Find("foodmeds-beans:b2");
 		Assert.True(Vector3.Distance(dropped.transform.position, GameObject.Find("playerID1").transform.position) < 2);
+		cap.transform.position += Vector3.down * 50; // the refused cap out of the way
+		Near("foodmeds-beans:b2");
 		game.Run("tap foodmeds-beans:b2");
 		Assert.Equal("foodmeds-beans:b2", Slots()[1]);
 		InvManager.instance.dropAll();
