@@ -65,7 +65,8 @@ namespace GameServer
 			if (listener == null) return;
 			listener.Stop();
 			listener = null;
-			lock (gate) foreach (Client c in clients.ToList()) c.Tcp.Client.Shutdown(SocketShutdown.Both);
+			// a client whose send failed is closed already and leaves in its own thread
+			lock (gate) foreach (Client c in clients.ToList()) try { c.Tcp.Client.Shutdown(SocketShutdown.Both); } catch (Exception) { }
 		}
 
 		private void Accept(TcpListener l)
