@@ -482,7 +482,7 @@ public class ShopMan : MonoBehaviour {
 		
 		LeanTween.alpha(alertMessage,1,0);
 		
-		if(timefade * 1 == -1) {
+		if(timefade == -1) {
 			//forever
 		} else {
 			LeanTween.alpha(alertMessage,0,timefade); // specify the target
