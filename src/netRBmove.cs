@@ -57,11 +57,11 @@ public class netRBmove : MonoBehaviour {
 		{
 			if (movelr != 0)
 			{			
-				Vector3 container = tr.eulerAngles;
+				Vector3 angles = tr.eulerAngles;
 				// Yaw is written straight to eulerAngles instead of through torque. For example,
 				// movelr 1, rotateSpeed 100 and fixedDeltaTime 0.02 turn the car 2 degrees per
 				// step.
-				tr.eulerAngles = new Vector3(container.x, container.y + (movelr * Time.fixedDeltaTime * rotateSpeed), container.z);
+				tr.eulerAngles = new Vector3(angles.x, angles.y + (movelr * Time.fixedDeltaTime * rotateSpeed), angles.z);
 			}
 			if (movefr != 0)
 			{		
