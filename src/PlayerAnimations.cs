@@ -49,9 +49,6 @@ public class PlayerAnimations : MonoBehaviour
 	public Animation playerAnimations;
 	private Animation anim;
 
-	static Dictionary<string, int> ph;
-	static Dictionary<string, int> pi;
-
 	void  Awake ()
 	{	
 		dd ("PlayerAnimations.Awake()");

@@ -14,7 +14,6 @@ public class ChatMan : Photon.MonoBehaviour {
 	public InputField txtMyChat;
 	public GameObject ChatContainer;
 	int nextFreeLine;
-	static Dictionary<string,int> el;
 	public GameObject[] chatButtons;
 	public Toggle chatSound;
 

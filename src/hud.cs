@@ -59,9 +59,6 @@ public class hud : MonoBehaviour {
 	public GameObject BtnChat;
 	public GameObject BtnTalk;
 	private string cscreen;
-	private static Dictionary<string, int> px;
-	private static Dictionary<string, int> py;
-	private static Dictionary<string, int> pz;
 	//variables
 	private static hud s_Instance = null;
 
