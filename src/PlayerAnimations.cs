@@ -463,8 +463,6 @@ public class PlayerAnimations : MonoBehaviour
 
 	public bool isAnimPlaying (string thename)
 	{
-		
-		bool b = anim.IsPlaying(thename);
-		 return b;
+		return anim.IsPlaying(thename);
 	}
 }
