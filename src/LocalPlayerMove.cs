@@ -759,9 +759,9 @@ public class LocalPlayerMove : MonoBehaviour
 					jumping = false;
 				} else {
 					hitInfo=new RaycastHit();
-					LayerMask ss=1 << LayerMask.NameToLayer("terrain");
+					LayerMask terrainMask=1 << LayerMask.NameToLayer("terrain");
 
-					if(Physics.Raycast(new Ray(t.position,Vector3.down),out hitInfo,3500f,ss)){
+					if(Physics.Raycast(new Ray(t.position,Vector3.down),out hitInfo,3500f,terrainMask)){
 						float dist = Vector3.Distance(t.position,hitInfo.point);
 						dd("ray cast hit dist to ground="+dist+" name="+hitInfo.collider.gameObject.name);
 						if (dist>2){
