@@ -192,14 +192,14 @@ public class zombieNav : Photon.MonoBehaviour {
 			agent = GetComponent<NavMeshAgent>();
 			if(PhotonNetwork.isMasterClient) {
 				//speed modifiers
-				float a = Random.Range(-0.1f,0.3f);
-				walkSpeed +=a;
-				walkAnimSpeed +=a;
-				float b = Random.Range(-0.1f,0.6f);
-				runSpeed +=b;
-				runAnimSpeed +=b;
-				attackAnimSpeed +=(a*0.5f);
-				eatAnimSpeed +=(a*0.5f);
+				float walkMod = Random.Range(-0.1f,0.3f);
+				walkSpeed +=walkMod;
+				walkAnimSpeed +=walkMod;
+				float runMod = Random.Range(-0.1f,0.6f);
+				runSpeed +=runMod;
+				runAnimSpeed +=runMod;
+				attackAnimSpeed +=(walkMod*0.5f);
+				eatAnimSpeed +=(walkMod*0.5f);
 				setSpeeds();
 				skin.enabled = true;
 				cwaypoint = getRandomWayPoint();
@@ -583,8 +583,7 @@ public class zombieNav : Photon.MonoBehaviour {
 
 
 	int getRandomWayPoint() {
-		int i = Random.Range(0,waypoints.Length);
-		return i;
+		return Random.Range(0,waypoints.Length);
 	}
 
 	private bool isValidWaypoint(int i) {
@@ -664,10 +663,10 @@ public class zombieNav : Photon.MonoBehaviour {
 		tempWaypointPosition = waypoints[cwaypoint].position;
 		tempWaypointPosition.y = 0;
 		if(Vector3.Distance(tempLocalPosition, tempWaypointPosition) <= minWaypointDistance + agent.stoppingDistance) {
-			int x = cwaypoint;
+			int oldWaypoint = cwaypoint;
 			while(true) {
 				cwaypoint = getRandomWayPoint(); // don't get same waypoint we are already on
-				if(cwaypoint != x || waypoints.Length < 2) {
+				if(cwaypoint != oldWaypoint || waypoints.Length < 2) {
 					break;
 				}
 			}
@@ -696,7 +695,7 @@ public class zombieNav : Photon.MonoBehaviour {
 				}
 			}
 
-			closestPlayerIsDead = (closestPlayer.GetComponent<NetworkPlayerMove>().state == "dead")?true:false;
+			closestPlayerIsDead = closestPlayer.GetComponent<NetworkPlayerMove>().state == "dead";
 			lastPlayerPos = closestPlayer.position;
 			if(closestPlayerIsDead) {
 				dd("DEAD PLAYER.........");
@@ -742,29 +741,29 @@ public class zombieNav : Photon.MonoBehaviour {
 		closestDist = 100000f;
 		closestDeadZombie = null;
 		deadzombies = GameObject.FindGameObjectsWithTag("deadzombie");
-		foreach (GameObject dzplyr in deadzombies) {
-			float dist =  Vector3.Distance(transform.position,dzplyr.transform.position);
+		foreach (GameObject dzombie in deadzombies) {
+			float dist =  Vector3.Distance(transform.position,dzombie.transform.position);
 			if(dist < closestDist) {
 				closestDist = dist;
-				closestDeadZombie = dzplyr.transform;
-				cdeadzombie = dzplyr.name;
+				closestDeadZombie = dzombie.transform;
+				cdeadzombie = dzombie.name;
 				closestDeadZombieDist = dist;
 			}
 		}
 	}
 
 	public  void sendNewTarget() {
-		string str = "";
+		string targetName = "";
 		if(ttype == 0) {
 			// waypoint
 		} else if(ttype == 1) {
-			str = closestPlayer.name;
+			targetName = closestPlayer.name;
 		} else if(ttype == 2) {
-			str = closestDeadPlayer.name;
+			targetName = closestDeadPlayer.name;
 		} else if(ttype == 3) {
-			str = closestDeadZombie.name;
+			targetName = closestDeadZombie.name;
 		}
-		photonView.RPC("rpc_sendNewTarget", PhotonTargets.Others, transform.position, transform.rotation, ttype, cwaypoint, str, state);
+		photonView.RPC("rpc_sendNewTarget", PhotonTargets.Others, transform.position, transform.rotation, ttype, cwaypoint, targetName, state);
 		settarget();
 	}
 	[RPC]
@@ -999,10 +998,10 @@ public class zombieNav : Photon.MonoBehaviour {
 	void respawn() {
 		
 		dd("mc respawn");
-		int nt = Random.Range(0,waypoints.Length);
-		int newswitch = Random.Range(0,waypoints.Length);
+		int cwp = Random.Range(0,waypoints.Length);
+		int nwp = Random.Range(0,waypoints.Length);
 		int newtexture = Random.Range(1,4);
-		photonView.RPC("rpc_respawn",PhotonTargets.All,nt,newswitch,newtexture); 
+		photonView.RPC("rpc_respawn",PhotonTargets.All,cwp,nwp,newtexture); 
 	}
 	[RPC]
 	void rpc_respawn(int cwp, int nwp, int newtexture) {
