@@ -177,9 +177,7 @@ public class zombieNav2 : Photon.MonoBehaviour
 		agent = GetComponent<NavMeshAgent>();
 		if (PhotonNetwork.isMasterClient) {
 			skin.enabled=true;
-			float rr;
-
-			rr = Random.Range(-0.1f,0.3f);
+			float rr = Random.Range(-0.1f,0.3f);
 
 			walkSpeed = walkSpeed + rr;
 			walkAnimSpeed = walkAnimSpeed + rr;
@@ -560,8 +558,7 @@ public class zombieNav2 : Photon.MonoBehaviour
 	}
 
 	int getRandomWayPoint (){
-		int whichway = Random.Range (0, waypoints.Length );	
-		return whichway;
+		return Random.Range (0, waypoints.Length );
 	}
 
 	bool isWaypointIndex(int index){
@@ -733,15 +730,15 @@ public class zombieNav2 : Photon.MonoBehaviour
 			dist=100000;
 			closestDeadZombie=null;
 			deadzombies = GameObject.FindGameObjectsWithTag("deadzombie");
-			foreach (GameObject deadplayer in deadzombies) {
+			foreach (GameObject deadzombie in deadzombies) {
 
-					float playerDist = Vector3.Distance (transform.position, deadplayer.transform.position);
-					if (playerDist < dist) {
+					float zombieDist = Vector3.Distance (transform.position, deadzombie.transform.position);
+					if (zombieDist < dist) {
 
-						dist = playerDist;
-						closestDeadZombie = deadplayer.transform;
-						cdeadzombie = deadplayer.name;
-						closestDeadZombieDist = playerDist;
+						dist = zombieDist;
+						closestDeadZombie = deadzombie.transform;
+						cdeadzombie = deadzombie.name;
+						closestDeadZombieDist = zombieDist;
 					}
 			}
 	}
@@ -749,17 +746,17 @@ public class zombieNav2 : Photon.MonoBehaviour
 	public void sendNewTarget(){
 		dd ("mc SEND NEWTARGET...");
 
-		string theire = "";
+		string targetName = "";
 		if (ttype == 0) {
 		} else if (ttype == 1) {
-			theire = closestPlayer.name;
+			targetName = closestPlayer.name;
 		} else if (ttype == 2) {
-			theire = closestDeadPlayer.name;
+			targetName = closestDeadPlayer.name;
 		} else if (ttype == 3) {
-			theire = closestDeadZombie.name;
+			targetName = closestDeadZombie.name;
 		}
 
-		photonView.RPC ("rpc_sendNewTarget", PhotonTargets.Others, transform.position,transform.rotation,ttype,cwaypoint,theire,state);
+		photonView.RPC ("rpc_sendNewTarget", PhotonTargets.Others, transform.position,transform.rotation,ttype,cwaypoint,targetName,state);
 	}
 
 	[RPC]
