@@ -487,9 +487,8 @@ public class ZombieManager : Photon.MonoBehaviour
 	{
 		dd ("init zombie textures..."+ztex);
 
-		string[] numbers = null;
 		char[] delimiterChars = { ',' };
-		numbers = ztex.Split (delimiterChars);
+		string[] numbers = ztex.Split (delimiterChars);
 		int ii = 0;
 		foreach (GameObject t in zombies)
 		{
@@ -585,9 +584,7 @@ public class ZombieManager : Photon.MonoBehaviour
 		if (zfound)
 		{
 			dd ("ZZZZZZZZ move rigidbody");
-			Vector3 forwardxx = GameManager.instance.player.transform.forward;
-			
-			Vector3 force=forwardxx*1000f;
+			Vector3 force=GameManager.instance.player.transform.forward*1000f;
 			force.y +=Random.Range(-2,15);;
 			
 			rd.transform.Find ("Armature").GetComponent<Rigidbody>().AddExplosionForce(Random.Range(2500,4200),rd.transform.position,5,2);
