@@ -417,24 +417,24 @@ public class mainMenu : MonoBehaviour
 			return;
 		}
 		
-		int douot=0;
+		int roomCount=0;
 		numroomsavailable=0;
 		RoomInfo[] allAvailableRooms = PhotonNetwork.GetRoomList() ?? new RoomInfo[0];
 		foreach (RoomInfo gameInfo in allAvailableRooms)
 		{				
 			dd("room="+gameInfo.name);
 			
-			arooms[douot, 0]=gameInfo.name;
-			arooms[douot, 1]=gameInfo.playerCount+"";				
-			arooms[douot, 2]="10";				
+			arooms[roomCount, 0]=gameInfo.name;
+			arooms[roomCount, 1]=gameInfo.playerCount+"";				
+			arooms[roomCount, 2]="10";				
 			
-			douot++;
+			roomCount++;
 			if (gameInfo.playerCount < 10)
 			{
 				numroomsavailable++;
 			}
 		}//..foreach
-		numrooms=douot;			
+		numrooms=roomCount;			
 		if (numroomsavailable > 0)
 		{
 			dd("Found " + numroomsavailable + " rooms available...");
