@@ -1841,26 +1841,22 @@ public class menu : Photon.MonoBehaviour {
 	}
 	
 	private void splitScores(string names, string ltype){
-		string[] ss = null;
-		char[] ca = new char[]{'~'};
-		ss = names.Split(ca);
-		for (int i = 0; i <= ss.Length - 1; i++){
-			string[] sa = null;
-			char[] cb = new char[]{';'};
-			sa = ss[i].Split(cb);
-			dd ("array " + i + "=" + ss[i]);
-			if(ss[i].Trim()!=string.Empty){
+		string[] entries = names.Split('~');
+		for (int i = 0; i <= entries.Length - 1; i++){
+			string[] parts = entries[i].Split(';');
+			dd ("array " + i + "=" + entries[i]);
+			if(entries[i].Trim()!=string.Empty){
 				string pname=string.Empty;
 				int pscore=0;
 				
-				for (int n=0;n<=sa.Length-1;n++){
+				for (int n=0;n<=parts.Length-1;n++){
 					if(n==0){
-						dd("name=" + sa[n].Trim());
-						pname=sa[n].Trim();
+						dd("name=" + parts[n].Trim());
+						pname=parts[n].Trim();
 					}
 					if(n==1){
-						dd("score=" + sa[n].Trim());
-						pscore=int.Parse(sa[n].Trim());
+						dd("score=" + parts[n].Trim());
+						pscore=int.Parse(parts[n].Trim());
 					}
 					
 				}
