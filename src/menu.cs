@@ -1869,11 +1869,11 @@ public class menu : Photon.MonoBehaviour {
 	#region create game
 	
 	private bool validCreateGame(){
-		int num=0;
-		int.TryParse(txtroom_mp.GetComponent<InputField>().text.Trim(), out num);
-		if(num<2){
+		int maxPlayers=0;
+		int.TryParse(txtroom_mp.GetComponent<InputField>().text.Trim(), out maxPlayers);
+		if(maxPlayers<2){
 			txtroom_mp.GetComponent<InputField>().text="2";
-		} else if(num>16){
+		} else if(maxPlayers>16){
 			txtroom_mp.GetComponent<InputField>().text="16";
 		}
 		
