@@ -1993,10 +1993,8 @@ public class menu : Photon.MonoBehaviour {
    public static string RemoveSpecialCharacters(string str) { 
       char[] buffer = new char[str.Length]; 
       int idx = 0; 
-	  char c;
       foreach (var ch in str) { 
-      	c=ch;
-      	if( (c >= '0' && c <= '9') || (c >= 'A' && c <= 'Z') || (c >= 'a' && c <= 'z') || (c == '.') || (c == '!') || (c== '$') || (c=='*') || (c=='(') || (c==')') || (c=='_')){ 
+      	if( (ch >= '0' && ch <= '9') || (ch >= 'A' && ch <= 'Z') || (ch >= 'a' && ch <= 'z') || (ch == '.') || (ch == '!') || (ch== '$') || (ch=='*') || (ch=='(') || (ch==')') || (ch=='_')){ 
           buffer[idx] = ch; 
           idx++; 
         } 
