@@ -22,7 +22,6 @@ public class mainMenu : MonoBehaviour
 	private string[,] arooms;
 	
 	
-	private static Dictionary<string, int> qa = null;
 	
 	//======== SINGLETON ================================================	
 	private static mainMenu s_Instance = null;
