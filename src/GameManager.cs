@@ -740,8 +740,8 @@ public class GameManager : MonoBehaviour {
 			cameraThirdPerson.GetComponent<ProtectCameraFromWallClip>().pivot = camFocusPivot.transform;
 		}
 		
-		cameraThirdPerson.GetComponent<Camera>().farClipPlane = (float)aa.instance.ppdrawdist;
-		cameraFirstPerson.GetComponent<Camera>().farClipPlane = (float)aa.instance.ppdrawdist;
+		cameraThirdPerson.GetComponent<Camera>().farClipPlane = aa.instance.ppdrawdist;
+		cameraFirstPerson.GetComponent<Camera>().farClipPlane = aa.instance.ppdrawdist;
 		
 		//set up player bounds
 		player.GetComponent<playerBounds>().enabled = true;
@@ -879,7 +879,7 @@ public class GameManager : MonoBehaviour {
 		PhotonNetwork.sendRate = 20;
 		
 		if (photonVars.instance.gameMode == "MultiPlayer") {
-			Screen.sleepTimeout = -1;
+			Screen.sleepTimeout = SleepTimeout.NeverSleep;
 			StartCoroutine ("connectToPhoton");
 		} else {
 			PhotonNetwork.offlineMode = true;
@@ -2070,9 +2070,7 @@ public class GameManager : MonoBehaviour {
 		} else {
 			player.transform.position = VehicleMan.instance.getOutPositionPassenger(currentCarNumber);
 		}
-		Quaternion qq = Quaternion.identity;
-		qq = Quaternion.Euler (0, VehicleMan.instance.cars [currentCarNumber].transform.eulerAngles.y, 0);
-		player.transform.rotation = qq;
+		player.transform.rotation = Quaternion.Euler (0, VehicleMan.instance.cars [currentCarNumber].transform.eulerAngles.y, 0);
 		switchCamera ("thirdperson");
 		if (currentDriveState=="driving") {
 			VehicleMan.instance.stopCar(currentCarNumber);

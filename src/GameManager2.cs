@@ -867,7 +867,7 @@ public class GameManager2: MonoBehaviour
 
 		if(aa.instance.gameMode=="MultiPlayer"){
 
-			Screen.sleepTimeout=(int)SleepTimeout.NeverSleep;
+			Screen.sleepTimeout=SleepTimeout.NeverSleep;
 			StartCoroutine("connectToPhoton");
 		}
 		else{
@@ -2672,9 +2672,7 @@ public void die(string killerType, int killerID) {
 			
 		}
 
-		Quaternion newr = Quaternion.identity;
-		newr= Quaternion.Euler(0, VehicleMan.instance.cars[currentCarNumber].transform.eulerAngles.y, 0);
-		player.transform.rotation=newr;
+		player.transform.rotation=Quaternion.Euler(0, VehicleMan.instance.cars[currentCarNumber].transform.eulerAngles.y, 0);
 		
 		switchCamera("thirdperson");
 			
