@@ -273,15 +273,6 @@ public class GameManager2: MonoBehaviour
 		
 	}
 	
-	static Dictionary<string, int> mr;
-	static Dictionary<string, int> ms;
-	static Dictionary<string, int> mt;
-	static Dictionary<string, int> mu;
-	static Dictionary<string, int> mv;
-	static Dictionary<string, int> mw;
-	static Dictionary<string, int> mx;
-	static Dictionary<string, int> my;
-	
 
 	private void bootUp(){
 		dd ("mainmenu.bootUp...");
@@ -662,9 +653,9 @@ public class GameManager2: MonoBehaviour
 		
 		var allChildren = tr.GetComponentsInChildren<Transform>();
 
-		GameObject camFOcusPivot = null;
+		GameObject camFocusPivot = null;
 
-		Transform tXair = null;
+		Transform zombieTarget = null;
 
 		foreach (var child in allChildren) {
 			
@@ -674,7 +665,7 @@ public class GameManager2: MonoBehaviour
 			}
 			
 			if(child.gameObject.name=="CamFocus"){
-				camFOcusPivot=child.gameObject;
+				camFocusPivot=child.gameObject;
 			}
 			
 			if(child.gameObject.name=="playerCarCollider"){
@@ -694,7 +685,7 @@ public class GameManager2: MonoBehaviour
 			
 			if (child.gameObject.name == "zombieTarget") {
 					
-					tXair = child.gameObject.transform;
+					zombieTarget = child.gameObject.transform;
 				}
 
 			if (child.gameObject.name ==  "CAMERA") {
@@ -748,9 +739,9 @@ public class GameManager2: MonoBehaviour
 
 		dd("weapon=" + weaponObject);
 		
-		dd("camfocus pivot=" + camFOcusPivot);
+		dd("camfocus pivot=" + camFocusPivot);
 
-        cameraThirdPerson.GetComponent<ProtectCameraFromWallClip>().pivot = camFOcusPivot.transform;
+        cameraThirdPerson.GetComponent<ProtectCameraFromWallClip>().pivot = camFocusPivot.transform;
 		
 		player.GetComponent<CharacterController>().enabled = true;
 		
@@ -1369,12 +1360,12 @@ private void exitGame(){
 				
 				float fingerSize=0;
 				
-				foreach(Touch touch4 in myTouches ){
+				foreach(Touch touch in myTouches ){
 					
-					if(touch4.phase == TouchPhase.Began){
+					if(touch.phase == TouchPhase.Began){
 						loliteButtons();
 						tapPendingGO=null;
-						tapGO=checktap2(touch4.position);
+						tapGO=checktap2(touch.position);
 						if(tapGO && LayerMask.LayerToName(tapGO.layer)=="hud"){
 							dd("android tapped button=" + tapGO);
 							hilite(tapGO);
@@ -1382,11 +1373,11 @@ private void exitGame(){
 						}
 					}
 					
-					if(touch4.phase == TouchPhase.Ended){
+					if(touch.phase == TouchPhase.Ended){
 						
 						
 						loliteButtons();
-						tapGO=checktap2(touch4.position);
+						tapGO=checktap2(touch.position);
 						if(tapGO && LayerMask.LayerToName(tapGO.layer)=="hud" && tapPendingGO==tapGO){
 							
 							if(tapGO.tag=="hudcheckbox"){
@@ -2731,8 +2722,8 @@ public void die(string killerType, int killerID) {
 			remoteplayer.transform.localRotation=Quaternion.identity;
 			
 			// remove controller
-			CharacterController p = remoteplayer.transform.GetComponent<CharacterController>();
-			if(p){Destroy(p);}
+			CharacterController cc = remoteplayer.transform.GetComponent<CharacterController>();
+			if(cc){Destroy(cc);}
 			
 		}
 		
