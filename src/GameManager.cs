@@ -792,25 +792,25 @@ public class GameManager : MonoBehaviour {
 		
 		
 			if (!testing) {
-				bool pos = false;
+				bool toSpawnPoint = false;
 				Vector3 playerStartPos = new Vector3 (aa.instance.ppgopx, aa.instance.ppgopy, aa.instance.ppgopz);
 				if (aa.instance.ppgopos != 1) {
-					pos = true;
+					toSpawnPoint = true;
 				} else {
 					if (playerStartPos == Vector3.zero) {
-						pos = true;
+						toSpawnPoint = true;
 					}
 					if (playerStartPos.y < -3 || playerStartPos.y > 250) {
-						pos = true;
+						toSpawnPoint = true;
 
 					}
 				}
 
 				if (photonVars.instance.gameMode == "SinglePlayer") {
-					pos = true;
+					toSpawnPoint = true;
 				}
 				
-				if (pos) {
+				if (toSpawnPoint) {
 					Vector3 p = SpawnMan.instance.spawnPlayerPosition ();
 					p.y += 4;
 					tr.position = p;
