@@ -1440,83 +1440,83 @@ public class menu : Photon.MonoBehaviour {
 	}
 	
 	private void fillBackPack(){
-		int turd=0;
+		int slot=0;
 		string randomItems=string.Empty;
 		string randItem=string.Empty;
-		while(turd<16){
+		while(slot<16){
 			randItem=aa.instance.getRandomInvItem();
 			if(randomItems.Contains(randItem + ",")){
 				//already have this one
 			} else {
 				randomItems=randomItems +randItem + ",";
 			
-				switch(turd){
+				switch(slot){
 					case 0:
                     		aa.instance.ppinv1=randItem + ":" + aa.instance.randString(4);
-                    		aa.instance.ppinvs[turd]=aa.instance.ppinv1;
+                    		aa.instance.ppinvs[slot]=aa.instance.ppinv1;
                     		break;
 	                case 1:
 	                    aa.instance.ppinv2=randItem + ":" + aa.instance.randString(4);
-	                    aa.instance.ppinvs[turd]=aa.instance.ppinv2;
+	                    aa.instance.ppinvs[slot]=aa.instance.ppinv2;
 	                    break;
 	                case 2:
 	                    aa.instance.ppinv3=randItem + ":" + aa.instance.randString(4);
-	                    aa.instance.ppinvs[turd]=aa.instance.ppinv3;
+	                    aa.instance.ppinvs[slot]=aa.instance.ppinv3;
 	                    break;
 	                case 3:
 	                    aa.instance.ppinv4=randItem + ":" + aa.instance.randString(4);
-	                    aa.instance.ppinvs[turd]=aa.instance.ppinv4;
+	                    aa.instance.ppinvs[slot]=aa.instance.ppinv4;
 	                    break;
 	                case 4:
 	                    aa.instance.ppinv5=randItem + ":" + aa.instance.randString(4);
-	                    aa.instance.ppinvs[turd]=aa.instance.ppinv5;
+	                    aa.instance.ppinvs[slot]=aa.instance.ppinv5;
 	                    break;
 	                case 5:
 	                    aa.instance.ppinv6=randItem + ":" + aa.instance.randString(4);
-	                    aa.instance.ppinvs[turd]=aa.instance.ppinv6;
+	                    aa.instance.ppinvs[slot]=aa.instance.ppinv6;
 	                    break;
 	                case 6:
 	                    aa.instance.ppinv7=randItem + ":" + aa.instance.randString(4);
-	                    aa.instance.ppinvs[turd]=aa.instance.ppinv7;
+	                    aa.instance.ppinvs[slot]=aa.instance.ppinv7;
 	                    break;
 	                case 7:
 	                    aa.instance.ppinv8=randItem + ":" + aa.instance.randString(4);
-	                    aa.instance.ppinvs[turd]=aa.instance.ppinv8;
+	                    aa.instance.ppinvs[slot]=aa.instance.ppinv8;
 	                    break;
 	                case 8:
 	                    aa.instance.ppinv9=randItem + ":" + aa.instance.randString(4);
-	                    aa.instance.ppinvs[turd]=aa.instance.ppinv9;
+	                    aa.instance.ppinvs[slot]=aa.instance.ppinv9;
 	                    break;
 	                case 9:
 	                    aa.instance.ppinv10=randItem + ":" + aa.instance.randString(4);
-	                    aa.instance.ppinvs[turd]=aa.instance.ppinv10;
+	                    aa.instance.ppinvs[slot]=aa.instance.ppinv10;
 	                    break;
 	                case 10:
 	                    aa.instance.ppinv11=randItem + ":" + aa.instance.randString(4);
-	                    aa.instance.ppinvs[turd]=aa.instance.ppinv11;
+	                    aa.instance.ppinvs[slot]=aa.instance.ppinv11;
 	                    break;
 	                case 11:
 	                    aa.instance.ppinv12=randItem + ":" + aa.instance.randString(4);
-	                    aa.instance.ppinvs[turd]=aa.instance.ppinv12;
+	                    aa.instance.ppinvs[slot]=aa.instance.ppinv12;
 	                    break;
 	                case 12:
 	                    aa.instance.ppinv13=randItem + ":" + aa.instance.randString(4);
-	                    aa.instance.ppinvs[turd]=aa.instance.ppinv13;
+	                    aa.instance.ppinvs[slot]=aa.instance.ppinv13;
 	                    break;
 	                case 13:
 	                    aa.instance.ppinv14=randItem + ":" + aa.instance.randString(4);
-	                    aa.instance.ppinvs[turd]=aa.instance.ppinv14;
+	                    aa.instance.ppinvs[slot]=aa.instance.ppinv14;
 	                    break;
 	                case 14:
 	                    aa.instance.ppinv15=randItem + ":" + aa.instance.randString(4);
-	                    aa.instance.ppinvs[turd]=aa.instance.ppinv15;
+	                    aa.instance.ppinvs[slot]=aa.instance.ppinv15;
 	                    break;
 	                case 15:
 	                    aa.instance.ppinv16=randItem + ":" + aa.instance.randString(4);
-	                    aa.instance.ppinvs[turd]=aa.instance.ppinv16;
+	                    aa.instance.ppinvs[slot]=aa.instance.ppinv16;
 	                    break;
 	                }
-				turd=turd+1;
+				slot=slot+1;
 			}
 		}
 		aa.instance.savePlayerPrefs();
@@ -1612,73 +1612,73 @@ public class menu : Photon.MonoBehaviour {
 		//replace clothes with the remaining guns
 		if(gunsspace<7){
 			for(int g=gunsspace;g<7;g++){
-				string aclothes=allguns[g];
+				string agun=allguns[g];
 				for(int n=0;n<16;n++){
 					if(aa.instance.ppinvs[n].Contains("tops") ||  aa.instance.ppinvs[n].Contains("legs") || aa.instance.ppinvs[n].Contains("feet") || aa.instance.ppinvs[n].Contains("face") || aa.instance.ppinvs[n].Contains("head")){
 						filled++;
 						switch(n){
 							case 0:
-		                    	aa.instance.ppinv1=aclothes + ":" + aa.instance.randString(4);
+		                    	aa.instance.ppinv1=agun + ":" + aa.instance.randString(4);
 		                    	aa.instance.ppinvs[n]=aa.instance.ppinv1;
 		                    	break;
 		                	case 1:
-			                    aa.instance.ppinv2=aclothes + ":" + aa.instance.randString(4);
+			                    aa.instance.ppinv2=agun + ":" + aa.instance.randString(4);
 			                    aa.instance.ppinvs[n]=aa.instance.ppinv2;
 			                    break;
 			                case 2:
-			                    aa.instance.ppinv3=aclothes + ":" + aa.instance.randString(4);
+			                    aa.instance.ppinv3=agun + ":" + aa.instance.randString(4);
 			                    aa.instance.ppinvs[n]=aa.instance.ppinv3;
 			                    break;
 			                case 3:
-			                    aa.instance.ppinv4=aclothes + ":" + aa.instance.randString(4);
+			                    aa.instance.ppinv4=agun + ":" + aa.instance.randString(4);
 			                    aa.instance.ppinvs[n]=aa.instance.ppinv4;
 			                    break;
 			                case 4:
-			                    aa.instance.ppinv5=aclothes + ":" + aa.instance.randString(4);
+			                    aa.instance.ppinv5=agun + ":" + aa.instance.randString(4);
 			                    aa.instance.ppinvs[n]=aa.instance.ppinv5;
 			                    break;
 			                case 5:
-			                    aa.instance.ppinv6=aclothes + ":" + aa.instance.randString(4);
+			                    aa.instance.ppinv6=agun + ":" + aa.instance.randString(4);
 			                    aa.instance.ppinvs[n]=aa.instance.ppinv6;
 			                    break;
 			                case 6:
-			                    aa.instance.ppinv7=aclothes + ":" + aa.instance.randString(4);
+			                    aa.instance.ppinv7=agun + ":" + aa.instance.randString(4);
 			                    aa.instance.ppinvs[n]=aa.instance.ppinv7;
 			                    break;
 			                case 7:
-			                    aa.instance.ppinv8=aclothes + ":" + aa.instance.randString(4);
+			                    aa.instance.ppinv8=agun + ":" + aa.instance.randString(4);
 			                    aa.instance.ppinvs[n]=aa.instance.ppinv8;
 			                    break;
 			                case 8:
-			                    aa.instance.ppinv9=aclothes + ":" + aa.instance.randString(4);
+			                    aa.instance.ppinv9=agun + ":" + aa.instance.randString(4);
 			                    aa.instance.ppinvs[n]=aa.instance.ppinv9;
 			                    break;
 			                case 9:
-			                    aa.instance.ppinv10=aclothes + ":" + aa.instance.randString(4);
+			                    aa.instance.ppinv10=agun + ":" + aa.instance.randString(4);
 			                    aa.instance.ppinvs[n]=aa.instance.ppinv10;
 			                    break;
 			                case 10:
-			                    aa.instance.ppinv11=aclothes + ":" + aa.instance.randString(4);
+			                    aa.instance.ppinv11=agun + ":" + aa.instance.randString(4);
 			                    aa.instance.ppinvs[n]=aa.instance.ppinv11;
 			                    break;
 			                case 11:
-			                    aa.instance.ppinv12=aclothes + ":" + aa.instance.randString(4);
+			                    aa.instance.ppinv12=agun + ":" + aa.instance.randString(4);
 			                    aa.instance.ppinvs[n]=aa.instance.ppinv12;
 			                    break;
 			                case 12:
-			                    aa.instance.ppinv13=aclothes + ":" + aa.instance.randString(4);
+			                    aa.instance.ppinv13=agun + ":" + aa.instance.randString(4);
 			                    aa.instance.ppinvs[n]=aa.instance.ppinv13;
 			                    break;
 			                case 13:
-			                    aa.instance.ppinv14=aclothes + ":" + aa.instance.randString(4);
+			                    aa.instance.ppinv14=agun + ":" + aa.instance.randString(4);
 			                    aa.instance.ppinvs[n]=aa.instance.ppinv14;
 			                    break;
 			                case 14:
-			                    aa.instance.ppinv15=aclothes + ":" + aa.instance.randString(4);
+			                    aa.instance.ppinv15=agun + ":" + aa.instance.randString(4);
 			                    aa.instance.ppinvs[n]=aa.instance.ppinv15;
 			                    break;
 			                case 15:
-			                    aa.instance.ppinv16=aclothes + ":" + aa.instance.randString(4);
+			                    aa.instance.ppinv16=agun + ":" + aa.instance.randString(4);
 			                    aa.instance.ppinvs[n]=aa.instance.ppinv16;
 			                    break;
 						}
