@@ -40,7 +40,7 @@ public class DamageMan : Photon.MonoBehaviour {
     public void hit(string weaponType, string weaponModel, int weaponPower, Vector3 pos, int ownerID, string ownerType, GameObject victimGO, Vector3 contactPoint, Vector3 hitnormal, float mag)
     {
         dd("DamageMan.hit from " + ownerType + " ID " + ownerID + " hit target " + victimGO.name + " with weaponType=" + weaponType + " with power=" + weaponPower);
-        int num = 0;
+        int victimID = 0;
         string victimLayer = LayerMask.LayerToName(victimGO.layer);
         dd("hit layer=" + victimLayer);
         switch (weaponType)
@@ -53,21 +53,21 @@ public class DamageMan : Photon.MonoBehaviour {
                         {
                             victimGO = victimGO.transform.parent.gameObject;
                         }
-                        num = victimGO.GetComponent<PhotonView>().ownerId;
-                        dd("DamageMan.hit from " + ownerType + " ID " + ownerID + " hit player " + num + " with weaponType=" + weaponType + " with power=" + weaponPower);
+                        victimID = victimGO.GetComponent<PhotonView>().ownerId;
+                        dd("DamageMan.hit from " + ownerType + " ID " + ownerID + " hit player " + victimID + " with weaponType=" + weaponType + " with power=" + weaponPower);
                         if (ownerID == PhotonNetwork.player.ID)
                         {
-                            dd("DamageMan.hit - My attack (playerID" + ownerID + " just hit playerID " + num);
+                            dd("DamageMan.hit - My attack (playerID" + ownerID + " just hit playerID " + victimID);
                             showBloodSpurt(contactPoint);
                             photonView.RPC("rpc_showBloodSpurt", PhotonTargets.Others, contactPoint);
                             if (aa.instance.ppturd == 1)
                             {
                                 weaponPower = 50;
                             }
-                            else if (pkid != num)
+                            else if (pkid != victimID)
                             {
-                                pkid = num;
-                                plastkid = num;
+                                pkid = victimID;
+                                plastkid = victimID;
                                 phits = 1;
                                 print("start>>> hit player id " + pkid + " =" + phits);
                             }
@@ -77,11 +77,11 @@ public class DamageMan : Photon.MonoBehaviour {
                                 print("hit player id " + pkid + " =" + phits);
                                 if (phits > 4)
                                 {
-                                    PlayerManager.instance.shieldFrom(num);
-                                    photonView.RPC("rpc_kiddam", PhotonTargets.Others, num);
+                                    PlayerManager.instance.shieldFrom(victimID);
+                                    photonView.RPC("rpc_kiddam", PhotonTargets.Others, victimID);
                                 }
                             }
-                            PlayerManager.instance.registerHit(weaponType, weaponModel, weaponPower, ownerID, ownerType, num, "player");
+                            PlayerManager.instance.registerHit(weaponType, weaponModel, weaponPower, ownerID, ownerType, victimID, "player");
                         }
                         return;
                     case "vehicledriver":
@@ -89,45 +89,45 @@ public class DamageMan : Photon.MonoBehaviour {
                         dd("hit driver collider=" + victimGO + " carname=" + cname);
                         int carnumber = VehicleMan.instance.getCarNumber(victimGO.transform.root.gameObject.name);
                         dd("carnumber=" + carnumber);
-                        int pdiDriuver = VehicleMan.instance.getPlayerIDdriver(carnumber);
-                        dd("pdiDriuver=" + pdiDriuver);
-                        num = pdiDriuver;
-                        dd("DamageMan.hit from " + ownerType + " ID " + ownerID + " hit player " + num + " with weaponType=" + weaponType + " with power=" + weaponPower);
-                        if (ownerID == PhotonNetwork.player.ID && num != -1)
+                        int pdiDriver = VehicleMan.instance.getPlayerIDdriver(carnumber);
+                        dd("pdiDriuver=" + pdiDriver);
+                        victimID = pdiDriver;
+                        dd("DamageMan.hit from " + ownerType + " ID " + ownerID + " hit player " + victimID + " with weaponType=" + weaponType + " with power=" + weaponPower);
+                        if (ownerID == PhotonNetwork.player.ID && victimID != -1)
                         {
-                            dd("DamageMan.hit - My attack (playerID" + ownerID + " just hit playerID " + num);
+                            dd("DamageMan.hit - My attack (playerID" + ownerID + " just hit playerID " + victimID);
                             showBloodSpurt(contactPoint);
                             photonView.RPC("rpc_showBloodSpurt", PhotonTargets.Others, contactPoint);
-                            PlayerManager.instance.registerHit(weaponType, weaponModel, weaponPower, ownerID, ownerType, num, "player");
+                            PlayerManager.instance.registerHit(weaponType, weaponModel, weaponPower, ownerID, ownerType, victimID, "player");
                         }
                         return;
                     case "vehiclepassenger":
-                        string cname1 = victimGO.transform.root.gameObject.name;
-                        dd("hit passenger collider=" + victimGO + " carname=" + cname1);
-                        int carnumber1 = VehicleMan.instance.getCarNumber(cname1);
-                        dd("carnumber=" + carnumber1);
-                        int pdiPassenger = VehicleMan.instance.getPlayerIDpassenger(carnumber1);
+                        string passengerCarName = victimGO.transform.root.gameObject.name;
+                        dd("hit passenger collider=" + victimGO + " carname=" + passengerCarName);
+                        int passengerCarNumber = VehicleMan.instance.getCarNumber(passengerCarName);
+                        dd("carnumber=" + passengerCarNumber);
+                        int pdiPassenger = VehicleMan.instance.getPlayerIDpassenger(passengerCarNumber);
                         dd("pdipassenger=" + pdiPassenger);
-                        num = pdiPassenger;
-                        dd("DamageMan.hit from " + ownerType + " ID " + ownerID + " hit player " + num + " with weaponType=" + weaponType + " with power=" + weaponPower);
-                        if (ownerID == PhotonNetwork.player.ID && num != -1)
+                        victimID = pdiPassenger;
+                        dd("DamageMan.hit from " + ownerType + " ID " + ownerID + " hit player " + victimID + " with weaponType=" + weaponType + " with power=" + weaponPower);
+                        if (ownerID == PhotonNetwork.player.ID && victimID != -1)
                         {
-                            dd("DamageMan.hit - My attack (playerID" + ownerID + " just hit playerID " + num);
+                            dd("DamageMan.hit - My attack (playerID" + ownerID + " just hit playerID " + victimID);
                             showBloodSpurt(contactPoint);
                             photonView.RPC("rpc_showBloodSpurt", PhotonTargets.Others, contactPoint);
-                            PlayerManager.instance.registerHit(weaponType, weaponModel, weaponPower, ownerID, ownerType, num, "player");
+                            PlayerManager.instance.registerHit(weaponType, weaponModel, weaponPower, ownerID, ownerType, victimID, "player");
                         }
                         return;
                     case "playercarcollider":
                         victimGO = victimGO.transform.parent.gameObject;
-                        num = victimGO.GetComponent<PhotonView>().ownerId;
-                        dd("DamageMan.hit from " + ownerType + " ID " + ownerID + " hit player " + num + " with weaponType=" + weaponType + " with power=" + weaponPower);
+                        victimID = victimGO.GetComponent<PhotonView>().ownerId;
+                        dd("DamageMan.hit from " + ownerType + " ID " + ownerID + " hit player " + victimID + " with weaponType=" + weaponType + " with power=" + weaponPower);
                         if (ownerID == PhotonNetwork.player.ID)
                         {
-                            dd("DamageMan.hit - My attack (playerID" + ownerID + " just hit playerID " + num);
+                            dd("DamageMan.hit - My attack (playerID" + ownerID + " just hit playerID " + victimID);
                             showBloodSpurt(contactPoint);
                             photonView.RPC("rpc_showBloodSpurt", PhotonTargets.Others, contactPoint);
-                            PlayerManager.instance.registerHit(weaponType, weaponModel, weaponPower, ownerID, ownerType, num, "player");
+                            PlayerManager.instance.registerHit(weaponType, weaponModel, weaponPower, ownerID, ownerType, victimID, "player");
                         }
                         return;
                     case "xxx":
@@ -169,7 +169,7 @@ public class DamageMan : Photon.MonoBehaviour {
                         return;
                     case "zombie":
                         dd("zombie " + victimGO.name + " go hit by playerID" + PhotonNetwork.player.ID);
-                        Vector3 position = victimGO.GetComponent<ZombieProps>().bloodSplatPoint.position;
+                        Vector3 splatPoint = victimGO.GetComponent<ZombieProps>().bloodSplatPoint.position;
                         showBloodSpurtZombie(contactPoint);
                         photonView.RPC("rpc_showBloodSpurtZombie", PhotonTargets.Others, contactPoint);
                         photonView.RPC("rpc_playSound", PhotonTargets.Others, "punchLeft", contactPoint);
@@ -209,10 +209,10 @@ public class DamageMan : Photon.MonoBehaviour {
                 switch (victimLayer)
                 {
                     case "player":
-                        int num1 = victimGO.GetComponent<PhotonView>().ownerId;
+                        victimID = victimGO.GetComponent<PhotonView>().ownerId;
                         SoundManager.instance.playSound("zombieHit", contactPoint, UnityEngine.Random.Range(0.8f, 1.2f), 1f, false, null);
                         showBloodSpurt(contactPoint);
-                        PlayerManager.instance.registerHit(weaponType, weaponModel, weaponPower, ownerID, ownerType, num1, "player");
+                        PlayerManager.instance.registerHit(weaponType, weaponModel, weaponPower, ownerID, ownerType, victimID, "player");
                         photonView.RPC("rpc_showBloodSpurt", PhotonTargets.Others, contactPoint);
                         break;
                     default:
@@ -223,9 +223,9 @@ public class DamageMan : Photon.MonoBehaviour {
                 switch (victimLayer)
                 {
                     case "player":
-                        num = victimGO.GetComponent<PhotonView>().ownerId;
-                        dd("victim of player punch=" + num + " my ID=" + PhotonNetwork.player.ID);
-                        dd("DamageMan.hit from " + ownerType + " ID " + ownerID + " hit player " + num + " with weaponType=" + weaponType + " with power=" + weaponPower);
+                        victimID = victimGO.GetComponent<PhotonView>().ownerId;
+                        dd("victim of player punch=" + victimID + " my ID=" + PhotonNetwork.player.ID);
+                        dd("DamageMan.hit from " + ownerType + " ID " + ownerID + " hit player " + victimID + " with weaponType=" + weaponType + " with power=" + weaponPower);
                         showBloodSpurt(contactPoint);
                         photonView.RPC("rpc_showBloodSpurt", PhotonTargets.Others, contactPoint);
                         if (weaponModel == "punchLeft")
@@ -242,10 +242,10 @@ public class DamageMan : Photon.MonoBehaviour {
                             {
                                 weaponPower = 50;
                             }
-                            else if (pkid != num)
+                            else if (pkid != victimID)
                             {
-                                pkid = num;
-                                plastkid = num;
+                                pkid = victimID;
+                                plastkid = victimID;
                                 phits = 1;
                                 print("start>>> hit player id " + pkid + " =" + phits);
                             }
@@ -255,18 +255,18 @@ public class DamageMan : Photon.MonoBehaviour {
                                 print("hit player id " + pkid + " =" + phits);
                                 if (phits > 20)
                                 {
-                                    PlayerManager.instance.shieldFrom(num);
-                                    photonView.RPC("rpc_kiddam", PhotonTargets.Others, num);
+                                    PlayerManager.instance.shieldFrom(victimID);
+                                    photonView.RPC("rpc_kiddam", PhotonTargets.Others, victimID);
                                 }
                             }
-                            PlayerManager.instance.registerHit(weaponType, weaponModel, weaponPower, ownerID, ownerType, num, "player");
+                            PlayerManager.instance.registerHit(weaponType, weaponModel, weaponPower, ownerID, ownerType, victimID, "player");
                         }
                         return;
                     case "zombie":
                         dd("zombie " + victimGO.name + " go hit by playerID" + PhotonNetwork.player.ID);
-                        Vector3 vector3 = victimGO.GetComponent<ZombieProps>().bloodSplatPoint.position;
-                        showBloodSpurtZombie(vector3);
-                        photonView.RPC("rpc_showBloodSpurtZombie", PhotonTargets.Others, vector3);
+                        Vector3 splatPoint = victimGO.GetComponent<ZombieProps>().bloodSplatPoint.position;
+                        showBloodSpurtZombie(splatPoint);
+                        photonView.RPC("rpc_showBloodSpurtZombie", PhotonTargets.Others, splatPoint);
                         photonView.RPC("rpc_playSound", PhotonTargets.Others, "punchLeft", contactPoint);
                         if (aa.instance.ppturd == 1)
                         {
@@ -282,9 +282,9 @@ public class DamageMan : Photon.MonoBehaviour {
                 switch (victimLayer)
                 {
                     case "player":
-                        num = victimGO.GetComponent<PhotonView>().ownerId;
-                        dd("Melee...victim of player melee hit=" + num + " my ID=" + PhotonNetwork.player.ID);
-                        dd("Melee...DamageMan.hit from " + ownerType + " ID " + ownerID + " hit player " + num + " with weaponType=" + weaponType + " with power=" + weaponPower);
+                        victimID = victimGO.GetComponent<PhotonView>().ownerId;
+                        dd("Melee...victim of player melee hit=" + victimID + " my ID=" + PhotonNetwork.player.ID);
+                        dd("Melee...DamageMan.hit from " + ownerType + " ID " + ownerID + " hit player " + victimID + " with weaponType=" + weaponType + " with power=" + weaponPower);
                         showBloodSpurt(contactPoint);
                         photonView.RPC("rpc_showBloodSpurt", PhotonTargets.Others, contactPoint);
                         photonView.RPC("rpc_playSound", PhotonTargets.Others, "meleeHit", contactPoint);
@@ -293,10 +293,10 @@ public class DamageMan : Photon.MonoBehaviour {
                             print("turd...reduced melee power to " + weaponPower);
                             weaponPower = 50;
                         }
-                        else if (pkid != num)
+                        else if (pkid != victimID)
                         {
-                            pkid = num;
-                            plastkid = num;
+                            pkid = victimID;
+                            plastkid = victimID;
                             phits = 1;
                             print("start>>> hit player id " + pkid + " =" + phits);
                         }
@@ -307,18 +307,18 @@ public class DamageMan : Photon.MonoBehaviour {
                             if (phits > 7)
                             {
                                 print("======== shield hack");
-                                PlayerManager.instance.shieldFrom(num);
-                                photonView.RPC("rpc_kiddam", PhotonTargets.Others, num);
+                                PlayerManager.instance.shieldFrom(victimID);
+                                photonView.RPC("rpc_kiddam", PhotonTargets.Others, victimID);
                             }
                         }
                         print("Melee.. damageman, about to do playermanager call...");
-                        PlayerManager.instance.registerHit(weaponType, weaponModel, weaponPower, ownerID, ownerType, num, "player");
+                        PlayerManager.instance.registerHit(weaponType, weaponModel, weaponPower, ownerID, ownerType, victimID, "player");
                         return;
                     case "zombie":
                         dd("zombie " + victimGO.name + " go hit by playerID" + PhotonNetwork.player.ID);
-                        Vector3 position1 = victimGO.GetComponent<ZombieProps>().bloodSplatPoint.position;
-                        showBloodSpurtZombie(position1);
-                        photonView.RPC("rpc_showBloodSpurtZombie", PhotonTargets.Others, position1);
+                        Vector3 splatPoint = victimGO.GetComponent<ZombieProps>().bloodSplatPoint.position;
+                        showBloodSpurtZombie(splatPoint);
+                        photonView.RPC("rpc_showBloodSpurtZombie", PhotonTargets.Others, splatPoint);
                         if (aa.instance.ppturd == 1)
                         {
                             weaponPower = 5;
@@ -340,19 +340,19 @@ public class DamageMan : Photon.MonoBehaviour {
                 switch (victimLayer)
                 {
                     case "player":
-                        num = victimGO.GetComponent<PhotonView>().ownerId;
-                        dd("victim of carhit=" + num + " my ID=" + PhotonNetwork.player.ID);
-                        dd("DamageMan.hit from " + ownerType + " ID " + ownerID + " hit player " + num + " with weaponType=" + weaponType + " with power=" + weaponPower);
+                        victimID = victimGO.GetComponent<PhotonView>().ownerId;
+                        dd("victim of carhit=" + victimID + " my ID=" + PhotonNetwork.player.ID);
+                        dd("DamageMan.hit from " + ownerType + " ID " + ownerID + " hit player " + victimID + " with weaponType=" + weaponType + " with power=" + weaponPower);
                         showBloodSpurt(contactPoint);
                         photonView.RPC("rpc_showBloodSpurt", PhotonTargets.Others, contactPoint);
                         photonView.RPC("rpc_playSound", PhotonTargets.Others, "punchLeft", contactPoint);
-                        PlayerManager.instance.registerHit(weaponType, weaponModel, weaponPower, ownerID, ownerType, num, "player");
+                        PlayerManager.instance.registerHit(weaponType, weaponModel, weaponPower, ownerID, ownerType, victimID, "player");
                         return;
                     case "zombie":
                         dd("zombie " + victimGO.name + " go hit by car with playerID" + PhotonNetwork.player.ID);
-                        Vector3 position2 = victimGO.GetComponent<ZombieProps>().bloodSplatPoint.position;
-                        showBloodSpurtZombie(position2);
-                        photonView.RPC("rpc_showBloodSpurtZombie", PhotonTargets.Others, position2);
+                        Vector3 splatPoint = victimGO.GetComponent<ZombieProps>().bloodSplatPoint.position;
+                        showBloodSpurtZombie(splatPoint);
+                        photonView.RPC("rpc_showBloodSpurtZombie", PhotonTargets.Others, splatPoint);
                         playSound("zombiegothit", contactPoint);
                         photonView.RPC("rpc_playSound", PhotonTargets.Others, "zombiegothit", contactPoint);
                         ZombieManager.instance.registerHit(weaponType, weaponModel, weaponPower, ownerID, ownerType, victimGO.name, mag);
