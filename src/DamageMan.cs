@@ -396,7 +396,7 @@ public class DamageMan : Photon.MonoBehaviour {
         PSterrainSpurtGrass.Play();
         pos.y = pos.y + 0.06f;
         decalTerrainGrass.transform.position = pos;
-        decalTerrainGrass.transform.Rotate(0f, (float)UnityEngine.Random.Range(-180, 180), 0f);
+        decalTerrainGrass.transform.Rotate(0f, UnityEngine.Random.Range(-180, 180), 0f);
     }
 
     [RPC]
@@ -486,8 +486,7 @@ public class DamageMan : Photon.MonoBehaviour {
         PSgunshotSmoke.Play();
         if (turd == 1)
         {
-            int num = UnityEngine.Random.Range(0, 4);
-            switch (num)
+            switch (UnityEngine.Random.Range(0, 4))
             {
                 case 0:
                     {
@@ -513,7 +512,7 @@ public class DamageMan : Photon.MonoBehaviour {
         }
         else
         {
-            SoundManager.instance.playSound(string.Concat("gunshot-", holditemgroup), firepoint, UnityEngine.Random.Range(0.8f, 1.2f), 1f, false, null);
+            SoundManager.instance.playSound("gunshot-" + holditemgroup, firepoint, UnityEngine.Random.Range(0.8f, 1.2f), 1f, false, null);
         }
     }
 
