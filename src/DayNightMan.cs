@@ -92,29 +92,29 @@ public class DayNightMan : Photon.MonoBehaviour {
 
     public void setRandomTime()
     {
-        int num = UnityEngine.Random.Range(0, 100);
-        float num1 = 0f;
-        if (num > 90)
+        int roll = UnityEngine.Random.Range(0, 100);
+        float hour = 0f;
+        if (roll > 90)
         {
-            num1 = UnityEngine.Random.Range(19f, 24f);
+            hour = UnityEngine.Random.Range(19f, 24f);
         }
-        else if (num > 80)
+        else if (roll > 80)
         {
-            num1 = UnityEngine.Random.Range(0f, 5f);
+            hour = UnityEngine.Random.Range(0f, 5f);
         }
-        else if (num > 60)
+        else if (roll > 60)
         {
-            num1 = UnityEngine.Random.Range(5.5f, 7f);
+            hour = UnityEngine.Random.Range(5.5f, 7f);
         }
-        else if (num > 40)
+        else if (roll > 40)
         {
-            num1 = UnityEngine.Random.Range(15.5f, 17.5f);
+            hour = UnityEngine.Random.Range(15.5f, 17.5f);
         }
-        else if (num <= 40)
+        else if (roll <= 40)
         {
-            num1 = UnityEngine.Random.Range(7f, 15.5f);
+            hour = UnityEngine.Random.Range(7f, 15.5f);
         }
-        tod = num1;
-        m_uSkyManager.Timeline = num1;
+        tod = hour;
+        m_uSkyManager.Timeline = hour;
     }
 }
