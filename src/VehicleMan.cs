@@ -399,7 +399,6 @@ public class VehicleMan : Photon.MonoBehaviour {
 			// find a ramdom spawnpoint from the spawner manager
 			Vector3 rpos = SpawnMan.instance.spawnCarPosition();
 			theCar.position = rpos;
-			theCar.position = rpos;
 			theCar.Rotate(0, Random.Range(-180,180),0);
 		}
 	}
